@@ -1,0 +1,48 @@
+using LineWars.View;
+using System;
+
+namespace LineWars.Meta
+{
+    /// <summary>
+    /// Pauses the battle at the start. With a message it resumes after the message closes, and with
+    /// none it resumes at once.
+    /// </summary>
+    public class BattleStartStep : TutorialStep
+    {
+        private readonly string _message;
+        private readonly Action _afterMessageAction;
+        private readonly float _delay;
+
+        private bool _done;
+
+        public BattleStartStep(TutorialSession session, string message, Action afterMessageAction = null, float delay = 0.5f) : base(session)
+        {
+            _message = message;
+            _afterMessageAction = afterMessageAction;
+            _delay = delay;
+        }
+
+        public override void OnStepStart()
+        {
+            Game.Current.PauseSimulation();
+            if (_message != null)
+            {
+                TutorialMessage tutMsg = new TutorialMessage(_message, _delay, () => { Game.Current.ResumeSimulation(); _done = true; });
+                Singleton<TutorialVisualController>.Instance.ShowMessage(tutMsg);
+            }
+            else
+            {
+                _done = true;
+                Game.Current.ResumeSimulation();
+            }
+
+            // Runs right away, not after the message closes, whatever the field name says.
+            _afterMessageAction?.Invoke();
+        }
+
+        public override bool IsCompleted()
+        {
+            return _done;
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+using UnityEngine;
+
+namespace LineWars.UI
+{
+    public class CampaignDefeatWindow : Window
+    {
+        private System.Action _callback;
+        
+        public CampaignDefeatWindow SetCallback(Action callback)
+        {
+            _callback = callback;
+            return this;
+        }
+
+        protected override Type GetWindowType()
+        {
+            return typeof(CampaignDefeatWindow);
+        }
+
+        /// <summary>
+        /// A set callback replaces the default return to the campaign map.
+        /// </summary>
+        public void OnContinueClick()
+        {
+            Hide();
+            if (_callback != null)
+            {
+                _callback();
+                return;
+            }
+            
+            Show<CampaignMapWindow>();
+        }
+    }
+}
