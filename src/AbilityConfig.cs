@@ -7,7 +7,7 @@ using UnityEngine;
 /// AbilityContainer by name.
 /// </summary>
 [CreateAssetMenu(menuName = "Configs/AbilityConfig")]
-public class AbilityConfig : Configs.GoogleDriveConfigGeneric<AbilityConfig, AbilityContainer, AbilityConfig.AbilityMap>
+public class AbilityConfig : LineWars.Configs.GoogleDriveConfigGeneric<AbilityConfig, AbilityContainer, AbilityConfig.AbilityMap>
 {
     /// <summary>
     /// One spreadsheet row; field names are matched to sheet columns by the parser, so renaming a

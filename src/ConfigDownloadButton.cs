@@ -54,10 +54,10 @@ public class ConfigDownloadButton : MonoBehaviour, IPointerClickHandler
         switch (_type)
         {
             case ConfigType.Units: UnitsConfig.Instance.StartDownloading(OnDownloaded); break;
-            case ConfigType.Bots: Configs.BotConfig.Instance.StartDownloading(OnDownloaded); break;
-            case ConfigType.Levels: Configs.LevelConfig.Instance.StartDownloading(OnDownloaded); break;
+            case ConfigType.Bots: LineWars.Configs.BotConfig.Instance.StartDownloading(OnDownloaded); break;
+            case ConfigType.Levels: LineWars.Configs.LevelConfig.Instance.StartDownloading(OnDownloaded); break;
             case ConfigType.Spells: SpellConfig.Instance.StartDownloading(OnDownloaded); break;
-            case ConfigType.Tutor: Configs.TutorialSessionConfig.Instance.StartDownloading(OnDownloaded); break;
+            case ConfigType.Tutor: LineWars.Configs.TutorialSessionConfig.Instance.StartDownloading(OnDownloaded); break;
             case ConfigType.Ability: AbilityConfig.Instance.StartDownloading(OnDownloaded); break;
         }
     }

@@ -6,7 +6,7 @@ using UnityEngine;
 /// Updates spell containers from the sheet by name, creating missing ones.
 /// </summary>
 [CreateAssetMenu(menuName = "Configs/SpellConfig")]
-public class SpellConfig : Configs.GoogleDriveConfigGeneric<SpellConfig, SpellContainer, SpellMap>
+public class SpellConfig : LineWars.Configs.GoogleDriveConfigGeneric<SpellConfig, SpellContainer, SpellMap>
 {
     protected override void OnMapDownloaded(List<SpellMap> map)
     {

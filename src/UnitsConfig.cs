@@ -5,7 +5,7 @@ using LineWars.Model;
 using UnityEngine;
 
 [CreateAssetMenu(menuName = "Configs/Unit Config")]
-public class UnitsConfig : Configs.GoogleDriveConfigGeneric<UnitsConfig, UnitContainer, UnitMap>
+public class UnitsConfig : LineWars.Configs.GoogleDriveConfigGeneric<UnitsConfig, UnitContainer, UnitMap>
 {
     public const string FOLDER = "Units";
     /// <summary>

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using LineWars.Model;
 using UnityEngine;
 
-namespace Configs
+namespace LineWars.Configs
 {
     /// <summary>
     /// Rebuilds the bot list to match the sheet exactly, so bots missing from the sheet are

@@ -1,7 +1,7 @@
 using LineWars.Model;
 using UnityEngine;
 
-namespace Configs
+namespace LineWars.Configs
 {
     [CreateAssetMenu(menuName = "Containers/Bot Container")]
     public class BotContainer : ScriptableObject

@@ -3,7 +3,7 @@ using LineWars.Meta.Campaign;
 using Newtonsoft.Json;
 using UnityEngine;
 
-namespace Configs
+namespace LineWars.Configs
 {
     /// <summary>
     /// Campaign rows are downloaded but produce no assets; campaigns are built from their

@@ -3,7 +3,7 @@ using LineWars.Meta.Campaign;
 using LineWars.Model;
 using UnityEngine;
 
-namespace Configs
+namespace LineWars.Configs
 {
     [CreateAssetMenu(menuName = "Containers/Campaign Container")]
     public class CampaignContainer : ScriptableObject

@@ -9,7 +9,7 @@ using File = UnityGoogleDrive.Data.File;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 
-namespace Configs
+namespace LineWars.Configs
 {
     /// <summary>
     /// Adds spreadsheet sync to BaseConfig: exports the file as xlsx, parses one tab into TMap rows

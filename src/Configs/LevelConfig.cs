@@ -4,7 +4,7 @@ using LineWars.Meta.Campaign;
 using LineWars.Model;
 using UnityEngine;
 
-namespace Configs
+namespace LineWars.Configs
 {
     [CreateAssetMenu(menuName = "Configs/Level Config")]
     public class LevelConfig : GoogleDriveConfigGeneric<LevelConfig, LevelContainer, LevelDataMap>

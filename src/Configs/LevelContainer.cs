@@ -1,7 +1,7 @@
 using LineWars.Meta.Campaign;
 using UnityEngine;
 
-namespace Configs
+namespace LineWars.Configs
 {
     [CreateAssetMenu(menuName = "Containers/Level Container")]
     public class LevelContainer : ScriptableObject

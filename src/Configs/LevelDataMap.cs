@@ -1,4 +1,4 @@
-namespace Configs
+namespace LineWars.Configs
 {
     public class LevelDataMap
     {

@@ -3,7 +3,7 @@ using LineWars.Meta.Campaign;
 using LineWars.Model;
 using UnityEngine;
 
-namespace Configs
+namespace LineWars.Configs
 {
     /// <summary>
     /// Updates tutorial session containers from the sheet by id.

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace Configs
+namespace LineWars.Configs
 {
     [CreateAssetMenu(menuName = "Containers/Tutorial Session Container")]
     public class TutorialSessionContainer : ScriptableObject

@@ -52,7 +52,7 @@ namespace SwiftDeckBuilder
             OnAmountChanged(amount);
         }
 
-        public abstract void OnCollectionChanged(bool infiniteCollection);
+        public abstract void OnCollectionChanged(bool infiniteCollection = false);
         public abstract Vector3 GetFacePosition(int amountOffset = 0);
         public abstract bool ValueEqual(object card);
         public abstract void SetSemiTransparent();
@@ -61,7 +61,7 @@ namespace SwiftDeckBuilder
         protected abstract void OnSetUp(object cardData);
         public abstract bool CanBeDragged();
         protected abstract void OnSelected(bool selected);
-        public abstract void SetDimmed(bool dimmed, bool semitransparent);
+        public abstract void SetDimmed(bool dimmed, bool semitransparent = false);
         public abstract void SetColorDarkness(float darkness);
         public abstract void StartAnimation();
         public abstract void LerpDarkness(float target);

@@ -3,6 +3,12 @@ using LineWars.Model;
 
 namespace LineWars.Controller
 {
+    public delegate void UnitEventHandler(Unit unit);
+    public delegate void SpawnEventHandler(Unit unit, Line line);
+    public delegate void LineEventHandler(Line line);
+    public delegate void SessionEventHandler(BattleSide winner);
+    public delegate void CombatEventHandler(CombatPair pair);
+
     /// <summary>
     /// Global static events. Subscribers outlive a match unless RemoveAllListeners is called
     /// between sessions.

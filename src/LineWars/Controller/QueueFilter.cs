@@ -38,7 +38,7 @@ namespace LineWars.Controller
 
             if (queueFilter == Model.QueueFilter.PositionInQueue)
             {
-                return ability.Data.Value == target.PositionIndex;
+                return ability.Data.QueueValue == target.PositionIndex;
             }
 
             if (queueFilter == Model.QueueFilter.RadiusNeighbours)

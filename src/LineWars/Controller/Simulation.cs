@@ -148,13 +148,7 @@ namespace LineWars.Controller
 
         public bool CanBeOver()
         {
-            // Calls the predicate twice; when it is false the method still returns true.
-            if (_canBeOver != null && _canBeOver())
-            {
-                return _canBeOver();
-            }
-
-            return true;
+            return _canBeOver == null || _canBeOver();
         }
 
         public void End(BattleSide winner)

@@ -32,8 +32,7 @@ namespace LineWars.Controller
                 }
                 else if (stateFilter == Model.UnitStateFilter.Attacking)
                 {
-                    // Attacking actually keeps only targets that are not attacking.
-                    result = target.IsAttacking == false;
+                    result = target.IsAttacking;
                 }
                 else if (stateFilter == Model.UnitStateFilter.Moving)
                 {

@@ -1,3 +1,4 @@
+using LineWars.Model;
 using LineWars.UI;
 using LineWars.View;
 using System.Collections.Generic;

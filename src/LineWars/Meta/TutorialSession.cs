@@ -1,10 +1,9 @@
 using System.Collections.Generic;
-using Configs;
+using LineWars.Configs;
 using Firebase.Analytics;
 using LineWars.Controller;
 using LineWars.Meta.Campaign;
 using LineWars.Model;
-using LineWars.Server;
 using LineWars.UI;
 using LineWars.View;
 using UnityEngine;

@@ -264,7 +264,7 @@ namespace LineWars.Meta
             _topBanner.anchoredPosition = target;
         }
 
-        public void ShowMovingFinger(TutorialFingerAction action, bool ui)
+        public void ShowMovingFinger(TutorialFingerAction action, bool ui = false)
         {
             if (_movingFingerAction != null)
             {
@@ -274,7 +274,7 @@ namespace LineWars.Meta
             CurrentFingerAction = action;
         }
 
-        public void StopMovingFinger(bool ui)
+        public void StopMovingFinger(bool ui = false)
         {
             if (_movingFingerAction != null)
             {

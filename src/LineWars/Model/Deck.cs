@@ -121,7 +121,7 @@ namespace LineWars.Model
 
             foreach (var slot in Slots)
             {
-                cost += Configs.BaseConfig<UnitsConfig, UnitContainer>.Find(slot.UnitId).FoodCost * slot.Amount;
+                cost += BaseConfig<UnitsConfig, UnitContainer>.Find(slot.UnitId).FoodCost * slot.Amount;
             }
 
             return cost;

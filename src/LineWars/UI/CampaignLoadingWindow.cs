@@ -1,6 +1,4 @@
 using System.Collections;
-using _pelvoNia;
-using Configs;
 using LineWars.Configs;
 using LineWars.Meta;
 using LineWars.View;

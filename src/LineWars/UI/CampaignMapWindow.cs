@@ -1,5 +1,4 @@
 using System;
-using _pelvoNia;
 using LineWars.Configs;
 using LineWars.Meta;
 using LineWars.View;

@@ -1,6 +1,4 @@
 using System;
-using _pelvoNia;
-using Configs;
 using LineWars.Configs;
 using LineWars.Meta;
 using LineWars.Meta.Campaign;

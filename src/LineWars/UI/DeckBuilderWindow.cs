@@ -1,5 +1,6 @@
 using LineWars.Meta;
 using LineWars.Model;
+using LineWars.View;
 using System;
 using SwiftDeckBuilder;
 using TMPro;
@@ -154,7 +155,7 @@ namespace LineWars.UI
                 {
                     bool finger = false;
 
-                    foreach (var card in _deckBuilder.Collection)
+                    foreach (DeckSlot card in _deckBuilder.Collection)
                     {
                         if (BaseConfig<UnitsConfig, UnitContainer>.Find(card.UnitId).FoodCost <= FoodLeft)
                         {

@@ -1,4 +1,3 @@
-using _pelvoNia;
 using LineWars.Configs;
 using LineWars.Meta;
 using LineWars.View;

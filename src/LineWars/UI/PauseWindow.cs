@@ -1,4 +1,5 @@
 using System;
+using LineWars.Meta;
 using LineWars.View;
 using UI;
 using UnityEngine;

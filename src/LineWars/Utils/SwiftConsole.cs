@@ -58,6 +58,7 @@ namespace LineWars.Utils
             // Registers before hiding itself, since a disabled panel is not picked up by the
             // FindObjectOfType fallback.
             _instance = this;
+            Application.logMessageReceived += OnLog;
             Hide();
         }
 

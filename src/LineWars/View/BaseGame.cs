@@ -6,7 +6,6 @@ using LineWars.Model;
 using LineWars.UI;
 using LineWars.Utils;
 using UnityEngine;
-using LineWars.TroopsView;
 using Random = UnityEngine.Random;
 
 namespace LineWars.View

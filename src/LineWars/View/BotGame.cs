@@ -5,7 +5,6 @@ using LineWars.Model;
 using LineWars.Controller.AI;
 using UnityEngine;
 using Random = UnityEngine.Random;
-using LineWars.TroopsView;
 using LineWars.UI;
 
 namespace LineWars.View

@@ -37,7 +37,7 @@ namespace LineWars.View
 				Campaign.CompleteLevel(Level);
 				// Saves the pending campaign and deck captured when the level was entered, not the
 				// Campaign and Level properties of this instance.
-				LocalPlayerPrefsContainer.Instance.SaveCampaign(_pendingCampaign, _pendingPlayerDeck);
+				LocalPlayerPrefs.Instance.SaveCampaign(_pendingCampaign, _pendingPlayerDeck);
 				Window.Show<CampaignVictoryWindow>();
 			}
 			else
@@ -81,7 +81,7 @@ namespace LineWars.View
 
 			// Blockage levels make the player build a deck first; the other levels play the
 			// level's own card collection as it is.
-			if (level.CollectionType == CampaignCollectionType.Blockage)
+			if (level.CollectionType == LevelCollectionType.Blockage)
 			{
 				var window = Window.Get<DeckBuilderWindow>();
 				window.ShowWithFallback(Window.Get<CampaignMapWindow>());
@@ -89,12 +89,12 @@ namespace LineWars.View
 				// When the level lists no cards, every unit name counts as available.
 				var blockageDeck = level.CardCollection.Slots.Count > 0 ? new Deck(level.CardCollection) : new Deck(UnitsConfig.Instance.GetAllUnitsNames());
 				
-				var playerLevel = LocalPlayerPrefsContainer.Instance.GetLevel(campaign, level);
+				var playerLevel = LocalPlayerPrefs.Instance.GetLevel(campaign, level);
 				
 				// Cards already in the saved deck come out of the pool, so one card is never
 				// offered in both the deck and the pool.
 				blockageDeck.Subtract(playerLevel.Deck);
-				window.SetUp(level.PlayerDeckSize, true, ConfirmDeckChoice, OnDeckChanged, deck: playerLevel.Deck, blockageDeck: blockageDeck, foodCapacity: level.FoodCapacity);
+				window.SetUp(level.PlayerDeckSize, true, ConfirmDeckChoice, OnDeckChanged, deck: playerLevel.Deck, collection: blockageDeck, foodCapacity: level.FoodCapacity);
 			}
 			else
 			{
@@ -121,7 +121,7 @@ namespace LineWars.View
 
 		private static void OnDeckChanged(Deck deck)
 		{
-			var playerLevel = LocalPlayerPrefsContainer.Instance.GetLevel(_pendingCampaign, _pendingLevel);
+			var playerLevel = LocalPlayerPrefs.Instance.GetLevel(_pendingCampaign, _pendingLevel);
 
 			// The saved level deck is refilled in place rather than swapped for a new object, so
 			// any other holder of that deck sees the change.

@@ -289,7 +289,7 @@ namespace LineWars.View
             {
                 // Cards with no units left cannot be dragged.
                 if (AvailableUnits > 0)
-                    _input.StartDraggingCard(this, data.pointerId);
+                    _input.StartDraggingCard(this, data.pointerId, false);
             }
         }
 

@@ -8,7 +8,7 @@ namespace LineWars.View
     public abstract class Effect : ScriptableObject
     {
         public abstract void Init();
-        public abstract void Play(Vector3 position, bool flip);
-        public abstract void Play(Vector3 position, Vector3 euler, bool flip);
+        public abstract void Play(Vector3 position, bool flip = false);
+        public abstract void Play(Vector3 position, Vector3 euler, bool flip = false);
     }
 }

@@ -21,8 +21,8 @@ namespace LineWars.View
 
 		public NetworkGame(Handshake handshake, NetworkGameSettings settings) : base
 		(
-			 handshake.Side == BattleSide.Left ? LocalPlayerPrefsContainer.Data.PlayerDeck : handshake.Deck,
-			 handshake.Side == BattleSide.Left ? handshake.Deck : LocalPlayerPrefsContainer.Data.PlayerDeck,
+			 handshake.Side == BattleSide.Left ? LocalPlayerPrefs.Data.PlayerDeck : handshake.Deck,
+			 handshake.Side == BattleSide.Left ? handshake.Deck : LocalPlayerPrefs.Data.PlayerDeck,
 			 handshake.Side.Opposite(),
 			 handshake.RandomSeed,
 			 settings.LinesAmount,
@@ -41,7 +41,7 @@ namespace LineWars.View
 			GameViewSignleton<BattleView>.Instance.PlayerHand.SetHand(hand, PlayerSide, false);
 
 			_battleWindow = Window.Show<NetworkBattleWindow>();
-			_battleWindow.SetUp(LocalPlayerPrefsContainer.Data.PlayerName, OpponentName);
+			_battleWindow.SetUp(LocalPlayerPrefs.Data.PlayerName, OpponentName);
 
 			CanvasManager.Instance.GamePlayCanvas.enabled = true;
 			// Starts the frame request timer from the moment the match begins.
@@ -71,7 +71,7 @@ namespace LineWars.View
 
 		protected override void OnSessionEnded(BattleSide winner)
 		{
-			EndNetworkSession(NetworkSessionResult.Win);
+			EndNetworkSession(NetworkSessionResult.BattleEnd);
 		}
 		
 		public void EndNetworkSession(NetworkSessionResult result, string msg = "")

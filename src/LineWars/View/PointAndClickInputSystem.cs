@@ -148,7 +148,7 @@ namespace LineWars.View
             if (_selectedSpell != null) {
                 // The spell is spent and cast only when ReadyToDrop allows it; otherwise it stays
                 // selected.
-                if (ReadyToDrop(line, _selectedSpell)) {
+                if (ReadyToDrop(line, _selectedSpell, true)) {
                     _selectedSpell.SpendMana();
                     _selectedSpell.CastSpell(line.Index);
                     _selectedSpell.SelectSpell(false);

@@ -1,5 +1,4 @@
 using DarkTonic.MasterAudio;
-using LineWars.NoProtobuf;
 using LineWars.Utils;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,0 +1,10 @@
+namespace LineWars.Network
+{
+    public enum NetworkSessionResult
+    {
+        BattleEnd,
+        PlayerDisconnect,
+        OpponentDisconnect,
+        PlayerLeave
+    }
+}

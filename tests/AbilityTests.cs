@@ -1,0 +1,98 @@
+using LineWars.Controller;
+using SideFilter = LineWars.Model.SideFilter;
+using LineFilter = LineWars.Model.LineFilter;
+using DistanceFilter = LineWars.Model.DistanceFilter;
+using UnitStateFilter = LineWars.Model.UnitStateFilter;
+using LineWars.Model;
+using Xunit;
+
+namespace LineWars.Tests
+{
+    public class AbilityTests
+    {
+        private static AbilityData ArmorBoost(int duration) => new AbilityData
+        {
+            Name = "Shield", Value = 50, Duration = duration, TargetStat = TargetStat.Armor, Effect = AbilityEffect.Boost,
+            SideFilter = SideFilter.Ally, LineFilter = LineFilter.CurrentLine,
+            DistanceFilter = new[] {DistanceFilter.None}, UnitStateFilter = new[] {UnitStateFilter.None}
+        };
+
+        [Fact]
+        public void SpellChargedByUnitManaIsCastOnLaneAndItsTimedEffectExpires()
+        {
+            var b = new Battle();
+            var source = Battle.NewUnit("Monk", UnitArchetype.Mage);
+            source.ManaEmitAmount = 1;
+            var card = b.AddCard(BattleSide.Left, source, 1);
+            card.Spell = new Spell("Shield", 30, 0, 20, BattleSide.Left, new Ability(source, BattleSide.Left, ArmorBoost(30)), 0f);
+            b.AddCard(BattleSide.Right, Battle.NewUnit("Soldier", UnitArchetype.Soldier), 1);
+            b.Start();
+            b.Spawn(card, BattleSide.Left, 0);
+
+            b.RunUntil(() => card.Spell.CurrentManaPool >= card.Spell.ManaCost);
+            var monk = b.Sim.ActiveUnits[0];
+            Assert.Equal(0, monk.Armor.Value);
+
+            b.Sim.ScheduleInputWithDelay(new InputNode(InputType.Spell, card.Spell.Hash, 0, BattleSide.Left));
+            b.RunUntil(() => monk.Armor.Value > 0);
+            Assert.Equal(50, monk.Armor.Value);
+            Assert.True(card.Spell.CurrentManaPool < card.Spell.ManaCost);
+            Assert.Contains(card.Spell.Ability, monk.AffectedAbilities);
+
+            b.RunUntil(() => monk.Armor.Value == 0, 40);
+            Assert.Equal(0, monk.Armor.Value);
+            Assert.Empty(monk.AffectedAbilities);
+        }
+
+        [Fact]
+        public void SpellOnLaneWithoutOwnUnitsFails()
+        {
+            var b = new Battle();
+            var source = Battle.NewUnit("Monk", UnitArchetype.Mage);
+            var card = b.AddCard(BattleSide.Left, source, 1);
+            card.Spell = new Spell("Shield", 30, 0, 20, BattleSide.Left, new Ability(source, BattleSide.Left, ArmorBoost(30)), 1f);
+            b.Start(lines: 2);
+            b.Spawn(card, BattleSide.Left, 0);
+            b.RunUntil(() => b.Sim.ActiveUnits.Count > 0);
+
+            Assert.False(b.Sim.TryToExecuteInput(new InputNode(InputType.Spell, card.Spell.Hash, 1, BattleSide.Left)));
+            Assert.Equal(30, card.Spell.CurrentManaPool);
+        }
+
+        [Fact]
+        public void DeathTriggerHitsOnlyEnemiesOnItsLane()
+        {
+            var b = new Battle();
+            var bomber = Battle.NewUnit("Bomber", UnitArchetype.Soldier, hp: 10);
+            var data = new AbilityData
+            {
+                Name = "Blast", Value = 25, Trigger = Trigger.OnDeath, TargetStat = TargetStat.HP, Effect = AbilityEffect.Reduce,
+                SideFilter = SideFilter.Enemy, LineFilter = LineFilter.CurrentLine,
+                DistanceFilter = new[] {DistanceFilter.None}, UnitStateFilter = new[] {UnitStateFilter.Alive}
+            };
+            bomber.Ability = new Ability(bomber, BattleSide.Left, data);
+            var left = b.AddCard(BattleSide.Left, bomber, 1);
+            var right = b.AddCard(BattleSide.Right, Battle.NewUnit("Monster", UnitArchetype.Monster, hp: 1000, melee: 50), 1);
+            b.Abilities.Add(data);
+            b.Start();
+            b.Spawn(left, BattleSide.Left, 0);
+            b.Spawn(right, BattleSide.Right, 0);
+
+            var killed = false;
+            EventManager.OnUnitKilled += u => killed |= u.Name == "Bomber";
+            b.RunUntil(() => killed);
+
+            var monster = b.Sim.ActiveUnits.Find(u => u.Side == BattleSide.Right);
+            Assert.Equal(1000 - 25 - 5, monster.CurrentHp);
+        }
+
+        [Fact]
+        public void EnumParserReadsSheetText()
+        {
+            var parser = new EnumParser<DistanceFilter>();
+            Assert.Equal(DistanceFilter.None, parser[""]);
+            Assert.Equal(DistanceFilter.None, parser["Nowhere"]);
+            Assert.Equal(new[] {DistanceFilter.Radius, DistanceFilter.FromEnemyCamp}, parser.GetValues("Radius, FromEnemyCamp"));
+        }
+    }
+}
