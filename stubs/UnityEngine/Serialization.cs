@@ -33,6 +33,12 @@ namespace UnityEngine
             return Cache[type] = list.ToArray();
         }
 
+        /// <summary>A new instance, through the parameterless constructor where the type has one.</summary>
+        public static object New(Type t) =>
+            t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true)
+                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+
         public static bool IsSerializable(Type t)
         {
             if (t.IsArray) return IsSerializable(t.GetElementType());
@@ -71,7 +77,7 @@ namespace UnityEngine
         {
             var c = base.CreateObjectContract(objectType);
             if (!objectType.IsValueType && objectType.GetConstructor(Type.EmptyTypes) == null)
-                c.DefaultCreator = () => Activator.CreateInstance(objectType, true);
+                c.DefaultCreator = () => SerializedFields.New(objectType);
             if (objectType.IsValueType || objectType.GetConstructor(Type.EmptyTypes) == null)
                 c.CreatorParameters.Clear();
             c.OverrideCreator = null;
@@ -109,7 +115,7 @@ namespace UnityEngine
         public static object FromJson(string json, Type type)
         {
             if (string.IsNullOrEmpty(json)) return type.IsValueType ? Activator.CreateInstance(type) : null;
-            var obj = Activator.CreateInstance(type, true);
+            var obj = SerializedFields.New(type);
             if (type.IsValueType) return JsonConvert.DeserializeObject(json, type, EngineContractResolver.Settings);
             FromJsonOverwrite(json, obj);
             return obj;
@@ -292,7 +298,7 @@ namespace UnityEngine
             }
             var type = value.GetType();
             if (type.IsPrimitive || type.IsEnum || !SerializedFields.IsSerializable(type)) return value;
-            var copy = type.IsValueType ? value : Activator.CreateInstance(type, true);
+            var copy = type.IsValueType ? value : SerializedFields.New(type);
             CopyFields(value, copy, map);
             return copy;
         }
