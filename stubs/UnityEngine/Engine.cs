@@ -134,7 +134,7 @@ namespace UnityEngine
                 if (b.isActiveAndEnabled && !b.Destroyed && !b.Started)
                 {
                     b.Started = true;
-                    CallByName(b, "Start", null);
+                    if (CallByName(b, "Start", null) is IEnumerator routine) b.StartCoroutine(routine);
                 }
             }
             foreach (var b in behaviours)

@@ -9,17 +9,33 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
+    /// <summary>A call set up in the scene: a method of an object, by name.</summary>
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object Target;
+        public string MethodName;
+    }
+
     [Serializable]
     public abstract class UnityEventBase
     {
         [NonSerialized] protected List<Delegate> Calls = new List<Delegate>();
+        [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
         public void RemoveAllListeners() => Calls.Clear();
-        public int GetPersistentEventCount() => 0;
+        public int GetPersistentEventCount() => m_PersistentCalls.Count;
 
-        protected void InvokeAll(params object[] args)
+        /// <summary>What the scene sets up: Instantiate points the copy's call at the copied target.</summary>
+        public void AddPersistentCall(Object target, string methodName) =>
+            m_PersistentCalls.Add(new PersistentCall {Target = target, MethodName = methodName});
+
+        protected void InvokePersistent(object arg)
         {
-            foreach (var call in Calls.ToArray()) call.DynamicInvoke(args);
+            foreach (var call in m_PersistentCalls.ToArray())
+            {
+                if (call.Target) Engine.CallByName(call.Target, call.MethodName, arg);
+            }
         }
 
         protected void AddCall(Delegate d) => (Calls ??= new List<Delegate>()).Add(d);
@@ -33,6 +49,7 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction call) => RemoveCall(call);
         public void Invoke()
         {
+            InvokePersistent(null);
             foreach (var call in (Calls ??= new List<Delegate>()).ToArray()) ((UnityAction)call)();
         }
     }
@@ -44,6 +61,7 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T0> call) => RemoveCall(call);
         public void Invoke(T0 arg0)
         {
+            InvokePersistent(arg0);
             foreach (var call in (Calls ??= new List<Delegate>()).ToArray()) ((UnityAction<T0>)call)(arg0);
         }
     }
@@ -55,6 +73,7 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T0, T1> call) => RemoveCall(call);
         public void Invoke(T0 arg0, T1 arg1)
         {
+            InvokePersistent(arg0);
             foreach (var call in (Calls ??= new List<Delegate>()).ToArray()) ((UnityAction<T0, T1>)call)(arg0, arg1);
         }
     }

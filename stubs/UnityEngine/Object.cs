@@ -137,7 +137,15 @@ namespace UnityEngine
                 _transform = rect;
                 return rect;
             }
+            foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                foreach (var t in required.Types)
+                {
+                    if (GetComponent(t) == null) AddComponent(t);
+                }
+            }
             var c = (Component)Activator.CreateInstance(type, true);
+            SerializedFields.InitNulls(c);
             Attach(c);
             Engine.Refresh(this);
             return c;
@@ -285,6 +293,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            SerializedFields.InitNulls(so);
             so.name = "";
             Engine.Awake(so);
             return so;

@@ -138,15 +138,38 @@ namespace UnityEngine
         public TouchPhase phase;
     }
 
-    /// <summary>No screen and no pointer: nothing is ever pressed.</summary>
+    /// <summary>
+    /// No screen and no touches. The mouse button is pressed only by the host's taps: a press or
+    /// release it reports shows in the next frame, as the engine reports a tap.
+    /// </summary>
     public static class Input
     {
+        private static int _downFrame = -1, _upFrame = -1;
+        private static bool _held;
+
         public static int touchCount => 0;
-        public static Vector3 mousePosition => Vector3.zero;
+        public static Vector3 mousePosition { get; private set; }
         public static Touch GetTouch(int index) => throw new ArgumentOutOfRangeException(nameof(index));
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
-        public static bool GetMouseButton(int button) => false;
+        public static bool GetMouseButtonDown(int button) => button == 0 && _downFrame == Time.frameCount;
+        public static bool GetMouseButtonUp(int button) => button == 0 && _upFrame == Time.frameCount;
+        public static bool GetMouseButton(int button) => button == 0 && (_held || _upFrame == Time.frameCount);
+
+        /// <summary>True in the frame of a host tap, which always lands on an object.</summary>
+        internal static bool TappedThisFrame => _downFrame == Time.frameCount || _upFrame == Time.frameCount;
+
+        public static void PointerDown(Vector3 position)
+        {
+            mousePosition = position;
+            _downFrame = Time.frameCount + 1;
+            _held = true;
+        }
+
+        public static void PointerUp(Vector3 position)
+        {
+            mousePosition = position;
+            _upFrame = Time.frameCount + 1;
+            _held = false;
+        }
         public static bool GetKeyDown(KeyCode key) => false;
     }
 

@@ -39,6 +39,22 @@ namespace UnityEngine
                 ? Activator.CreateInstance(t, true)
                 : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 
+        /// <summary>
+        /// As the engine's serializer does, gives every empty serialized field that is not an
+        /// object reference a value: "" for strings, empty arrays and lists, new instances.
+        /// </summary>
+        public static void InitNulls(object obj, int depth = 0)
+        {
+            foreach (var f in Of(obj.GetType()))
+            {
+                var t = f.FieldType;
+                if (f.GetValue(obj) != null || typeof(Object).IsAssignableFrom(t) || depth > 7) continue;
+                object value = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : New(t);
+                if (!t.IsArray && !(value is IList) && !(value is string)) InitNulls(value, depth + 1);
+                f.SetValue(obj, value);
+            }
+        }
+
         public static bool IsSerializable(Type t)
         {
             if (t.IsArray) return IsSerializable(t.GetElementType());
@@ -193,6 +209,7 @@ namespace UnityEngine
                 type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null) ?? type;
             if (type == typeof(Object) || type.IsAbstract) return null;
             var asset = (Object)Activator.CreateInstance(type, true);
+            SerializedFields.InitNulls(asset);
             asset.name = Path.GetFileName(path);
             Loaded[path] = asset;
             JsonConvert.PopulateObject(json.ToString(), asset, EngineContractResolver.Settings);

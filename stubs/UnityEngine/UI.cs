@@ -43,8 +43,8 @@ namespace UnityEngine.EventSystems
         public static EventSystem current { get; set; }
         public GameObject currentSelectedGameObject { get; private set; }
         public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
-        public bool IsPointerOverGameObject() => false;
-        public bool IsPointerOverGameObject(int pointerId) => false;
+        public bool IsPointerOverGameObject() => Input.TappedThisFrame;
+        public bool IsPointerOverGameObject(int pointerId) => Input.TappedThisFrame;
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) { }
     }
 

@@ -1,0 +1,26 @@
+// The start's prefabs: blank placeholders registered under the Resources paths the game data
+// names (the pools' prefabs and PrefabConfig's "HealthBar View"), with the parts their code looks
+// up by itself.
+using LineWars.View;
+using SwiftSpriteAnimator;
+using UnityEngine;
+
+namespace LineWars.Host
+{
+    public static class Prefabs
+    {
+        public static void Register()
+        {
+            var unit = Build.Prefab<UnitView>("Unit");
+            unit.gameObject.AddComponent<FlippableRoot>();
+            Build.Add<SpriteAnimator>("Body", unit.gameObject.transform).gameObject.transform.SetSiblingIndex(0);
+
+            Build.Add<Canvas>("Canvas", Build.Prefab<CardView>("Card").gameObject.transform);
+            Build.Prefab<ProjectileView>("Projectile").gameObject.AddComponent<FlippableRoot>();
+            Build.Prefab<DropSpellView>("Spell");
+            Build.Prefab<AuraView>("Aura");
+            Build.Prefab<ManaStar>("ManaStar");
+            Build.Prefab<HealthBarView>("HealthBar View");
+        }
+    }
+}

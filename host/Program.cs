@@ -1,0 +1,118 @@
+// The start: it does what the engine does for this game. It registers the scenes, loads the boot
+// scene, runs the player loop and reads typed commands that stand for the player's taps.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LineWars.View;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+namespace LineWars.Host
+{
+    public static class Program
+    {
+        public static void Main()
+        {
+            Prefabs.Register();
+            SceneManager.Register(0, Scenes.Boot);
+            SceneManager.Register(1, Scenes.Game);
+            SceneManager.LoadScene(0);
+
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+                if (parts.Length == 0) continue;
+                try
+                {
+                    if (!Run(parts)) break;
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("Exception: " + e);
+                }
+            }
+        }
+
+        private static bool Run(string[] parts)
+        {
+            var arg = parts.Length > 1 ? parts[1] : "";
+            switch (parts[0])
+            {
+                case "quit":
+                    return false;
+                case "frames":
+                    for (var i = int.Parse(arg); i > 0; i--) Engine.Frame();
+                    break;
+                case "list":
+                    foreach (var go in Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject))
+                    {
+                        if (go.GetComponents<IEventSystemHandler>().Any()) Console.WriteLine("tap: " + PathOf(go));
+                    }
+                    foreach (var window in UnityEngine.Object.FindObjectsOfType<Window>().Where(w => w.IsShown && w.isActiveAndEnabled))
+                    {
+                        Console.WriteLine("window: " + window.name);
+                    }
+                    break;
+                case "print":
+                    foreach (var text in Find(arg).GetComponentsInChildren<TMP_Text>())
+                    {
+                        Console.WriteLine(PathOf(text.gameObject) + ": " + text.text);
+                    }
+                    break;
+                case "type":
+                    var field = Find(arg).GetComponent<TMP_InputField>();
+                    field.text = parts.Length > 2 ? parts[2] : "";
+                    field.onEndEdit.Invoke(field.text);
+                    break;
+                default:
+                    Tap(parts[0], Find(arg));
+                    break;
+            }
+            return true;
+        }
+
+        /// <summary>What the engine's event system calls on a tapped object.</summary>
+        private static void Tap(string action, GameObject target)
+        {
+            var data = new PointerEventData(EventSystem.current) {position = target.transform.position};
+            if (action == "down" || action == "click")
+            {
+                Input.PointerDown(data.position);
+                foreach (var h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+            }
+            if (action == "up" || action == "click")
+            {
+                Input.PointerUp(data.position);
+                foreach (var h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+            }
+            if (action == "click")
+            {
+                foreach (var h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+            }
+            else if (action != "down" && action != "up")
+            {
+                Console.WriteLine("Unknown command " + action);
+            }
+        }
+
+        /// <summary>An active object by its path, or by a name no other active object has.</summary>
+        private static GameObject Find(string name)
+        {
+            var found = GameObject.Find(name);
+            if (found != null) return found;
+            var all = Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).Where(t => t.name == name).ToList();
+            if (all.Count == 1) return all[0].gameObject;
+            throw new ArgumentException(all.Count == 0 ? "No active object " + name : "Several objects named " + name + ": " + string.Join(", ", all.Select(t => PathOf(t.gameObject))));
+        }
+
+        private static string PathOf(GameObject go)
+        {
+            var names = new List<string>();
+            for (var t = go.transform; t != null; t = t.parent) names.Insert(0, t.name);
+            return string.Join("/", names);
+        }
+    }
+}

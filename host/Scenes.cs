@@ -1,0 +1,79 @@
+// The start's scenes: what the boot scene (index 0) and the game scene (index 1) hold.
+using System.Linq;
+using LineWars.Meta;
+using LineWars.Network;
+using LineWars.UI;
+using LineWars.Utils;
+using LineWars.View;
+using SwiftSpriteAnimator;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace LineWars.Host
+{
+    public static class Scenes
+    {
+        public static void Boot()
+        {
+            Build.Add<BootManager>("BootManager", null);
+        }
+
+        public static void Game()
+        {
+            Build.Add<Camera>("Main Camera", null).tag = "MainCamera";
+            Build.Add<EventSystem>("EventSystem", null);
+            Build.Add<SpriteAnimatorManager>("SpriteAnimatorManager", null);
+            Build.Add<SwiftConsole>("SwiftConsole", null);
+            Build.Add<NetworkListener>("NetworkListener", null);
+            var canvases = Build.Add<CanvasManager>("CanvasManager", null);
+
+            var pools = Build.Add<PoolManager>("PoolManager", null);
+            pools.PoolsToInitialize = Resources.LoadAll<PoolContainerBase>("Pools").ToList();
+
+            var factory = Build.Add<CardViewFactory>("CardViewFactory", null);
+            factory.playerInput = Build.Add<PointAndClickInputSystem>("PlayerInput", factory.transform);
+            factory.enemyInput = Build.Add<InputSystem>("EnemyInput", factory.transform);
+            factory.baseCardViewPool = Resources.Load<CardViewPool>("Pools/CardViewPool");
+
+            Build.Add<ManaStarsSystem>("ManaStarsSystem", null);
+            Build.Add<EnemyTurnsView>("EnemyTurnsView", null);
+            Build.Add<FadeTransition>("FadeTransition", canvases.WindowsCanvas.transform);
+            Build.Add<TutorialController>("TutorialController", null);
+            var castle = Build.Add<CastleView>("CastleView", null);
+
+            var battle = Build.Add<BattleView>("BattleView", null);
+            battle.PlayerHand.gameObject.AddComponent<CameraAnchor>();
+            battle.EnemyHand.gameObject.AddComponent<CameraAnchor>();
+            for (var i = 0; i < 3; i++)
+            {
+                battle.Lines.Add(Build.Add<LineView>("Line" + i, battle.transform));
+            }
+
+            var tutorial = Build.Add<TutorialVisualController>("TutorialVisualController", canvases.WindowsCanvas.transform);
+            tutorial.gameObject.AddComponent<Animator>();
+            foreach (var finger in tutorial.GetComponentsInChildren<Finger>(true))
+            {
+                finger.gameObject.AddComponent<Animation>().clip = new AnimationClip {name = "Click"};
+            }
+
+            foreach (var type in typeof(Window).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Window)) && !t.IsAbstract))
+            {
+                // The castle menu belongs to the castle and goes with it when a battle starts.
+                Build.Add(type, type.Name, type == typeof(StartSessionWindow) ? castle.transform : canvases.WindowsCanvas.transform, false);
+            }
+
+            // The castle's own buttons: the fight button opens the campaign map.
+            var menu = Object.FindObjectOfType<StartSessionWindow>();
+            tutorial.FightButton.AddComponent<Button>().onClick.AddPersistentCall(menu, nameof(StartSessionWindow.OnCampaignPressed));
+            tutorial.DeckBuilderButton.AddComponent<Button>().onClick.AddPersistentCall(menu, nameof(StartSessionWindow.OnDeckPressed));
+            Build.Go("Icon", tutorial.DeckBuilderButton.transform);
+            Build.Go("Label", tutorial.DeckBuilderButton.transform);
+            var loading = Build.Get<CampaignLoadingWindow>(canvases.WindowsCanvas.transform, "CampaignLoadingWindow").transform;
+            Build.Go("bubble", loading.Find("panel"));
+            loading.Find("loadingBar").SetParent(Build.Go("loadingBarFrame", loading).transform, false);
+
+            Build.Add<LineWars.View.Game>("Game", null);
+        }
+    }
+}
