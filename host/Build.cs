@@ -18,6 +18,7 @@ namespace LineWars.Host
         private const int MaxDepth = 3;
         private static readonly Regex ButtonMethod = new Regex("^(On\\w*(Click|Pressed)|Press\\w+|GoBack|Save|Play|Delete|Upload|TogglePlay|SpeedUp|SpeedDown|ScrollLeft|ScrollRight|Clear)$");
         private static Transform _prefabs;
+        private static readonly Dictionary<Type, Component> Registered = new Dictionary<Type, Component>();
 
         /// <summary>Prefabs live under an inactive root that survives scene loads.</summary>
         public static Transform Prefabs
@@ -51,8 +52,13 @@ namespace LineWars.Host
         {
             var prefab = Add<T>(name, Prefabs);
             Resources.Add("Prefabs/" + name, prefab.gameObject);
+            Registered[typeof(T)] = prefab;
             return prefab;
         }
+
+        /// <summary>Sets a serialized field, as the scene does.</summary>
+        public static void Set(object target, string field, object value) =>
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
 
         public static T Get<T>(Transform root, string path) where T : Component => root.Find(path).GetComponent<T>();
 
@@ -98,13 +104,21 @@ namespace LineWars.Host
                 }
             }
 
-            if (target is MonoBehaviour behaviour && (target is Window || target is Utils.RecordItem || target is UI.LevelSlot || target is SwiftDeckBuilder.DeckBuilder))
+            if (target is MonoBehaviour behaviour && (target is Window || target is Utils.RecordItem || target is UI.LevelSlot ||
+                                                      target is SwiftDeckBuilder.DeckBuilder || target is Utils.SwiftConsole))
             {
                 foreach (var m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
                 {
-                    if (m.ReturnType == typeof(void) && m.GetParameters().Length == 0 && ButtonMethod.IsMatch(m.Name))
-                        Button(behaviour.transform, Regex.Replace(m.Name, "^On|Click$|Pressed$", ""), behaviour, m.Name);
+                    if (m.ReturnType != typeof(void) || m.GetParameters().Length > 0 || !ButtonMethod.IsMatch(m.Name)) continue;
+                    var name = Regex.Replace(m.Name, "^On|Click$|Pressed$", "");
+                    if (name.Length == 0) name = m.Name;
+                    // A button the component already holds, such as _fightButton for OnFightClick.
+                    var held = Fields(target.GetType()).FirstOrDefault(f => f.FieldType == typeof(Button) &&
+                        string.Equals(f.Name.TrimStart('_'), name + "Button", StringComparison.OrdinalIgnoreCase));
+                    if (held != null) ((Button)held.GetValue(target)).onClick.AddPersistentCall(behaviour, m.Name);
+                    else Button(behaviour.transform, name, behaviour, m.Name);
                 }
+                if (target is Window) Button(behaviour.transform, "Close", behaviour, nameof(Window.Hide));
             }
         }
 
@@ -123,9 +137,11 @@ namespace LineWars.Host
             if (type == typeof(Sprite)) return new Sprite {name = name};
             if (type == typeof(AnimationCurve)) return AnimationCurve.Linear(0, 0, 1, 1);
             if (type == typeof(View.Effect)) type = typeof(View.SpriteEffect);
+            if (type == typeof(SwiftDeckBuilder.Card)) type = typeof(UI.CardCollectionView);
             if (type.IsAbstract) return null;
             if (typeof(Component).IsAssignableFrom(type))
-                return (IsSingleton(type) ? Object.FindObjectOfType(type) : null) ?? Add(type, name, parent, depth + 1);
+                return (IsSingleton(type) ? Object.FindObjectOfType(type) : null) ??
+                       (parent == Prefabs && Registered.TryGetValue(type, out var prefab) ? prefab : null) ?? Add(type, name, parent, depth + 1);
             if (!typeof(ScriptableObject).IsAssignableFrom(type)) return null;
             var asset = ScriptableObject.CreateInstance(type);
             asset.name = name;

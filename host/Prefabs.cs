@@ -21,6 +21,13 @@ namespace LineWars.Host
             Build.Prefab<AuraView>("Aura");
             Build.Prefab<ManaStar>("ManaStar");
             Build.Prefab<HealthBarView>("HealthBar View");
+
+            // The deck builder's card: a stack of back cards, each with a frame and a spell mark.
+            var card = Build.Prefab<UI.CardCollectionView>("CollectionCard").gameObject.transform;
+            var back = card.Find("cardBackPrefab") ?? Build.Prefabs.Find("cardBackPrefab");
+            back.SetParent(card, false);
+            Build.Go("Frame", back);
+            Build.Go("Spell", back);
         }
     }
 }

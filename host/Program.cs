@@ -47,9 +47,9 @@ namespace LineWars.Host
                     for (var i = int.Parse(arg); i > 0; i--) Engine.Frame();
                     break;
                 case "list":
-                    foreach (var go in Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject))
+                    foreach (var go in Active())
                     {
-                        if (go.GetComponents<IEventSystemHandler>().Any()) Console.WriteLine("tap: " + PathOf(go));
+                        if (go.GetComponents<IEventSystemHandler>().Any()) Console.WriteLine("tap: " + NameOf(go));
                     }
                     foreach (var window in UnityEngine.Object.FindObjectsOfType<Window>().Where(w => w.IsShown && w.isActiveAndEnabled))
                     {
@@ -98,14 +98,30 @@ namespace LineWars.Host
             }
         }
 
-        /// <summary>An active object by its path, or by a name no other active object has.</summary>
+        private static List<GameObject> Active() =>
+            Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).ToList();
+
+        /// <summary>
+        /// An active object by its path or by a name no other active object has; "#n" picks the
+        /// n-th of several objects with the same path, as list prints them.
+        /// </summary>
         private static GameObject Find(string name)
         {
-            var found = GameObject.Find(name);
-            if (found != null) return found;
-            var all = Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).Where(t => t.name == name).ToList();
-            if (all.Count == 1) return all[0].gameObject;
-            throw new ArgumentException(all.Count == 0 ? "No active object " + name : "Several objects named " + name + ": " + string.Join(", ", all.Select(t => PathOf(t.gameObject))));
+            var hash = name.LastIndexOf('#');
+            var index = hash > 0 ? int.Parse(name.Substring(hash + 1)) : 0;
+            if (hash > 0) name = name.Substring(0, hash);
+            var byPath = Active().Where(g => PathOf(g) == name).ToList();
+            if (byPath.Count > index) return byPath[index];
+            var byName = Active().Where(g => g.name == name).ToList();
+            if (byName.Count == 1) return byName[0];
+            throw new ArgumentException(byName.Count == 0 ? "No active object " + name : "Several objects named " + name + ": " + string.Join(", ", byName.Select(NameOf)));
+        }
+
+        private static string NameOf(GameObject go)
+        {
+            var path = PathOf(go);
+            var same = Active().Where(g => PathOf(g) == path).ToList();
+            return same.Count > 1 ? path + "#" + same.IndexOf(go) : path;
         }
 
         private static string PathOf(GameObject go)

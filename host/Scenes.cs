@@ -63,6 +63,10 @@ namespace LineWars.Host
                 Build.Add(type, type.Name, type == typeof(StartSessionWindow) ? castle.transform : canvases.WindowsCanvas.transform, false);
             }
 
+            var map = Build.Get<CampaignMapWindow>(canvases.WindowsCanvas.transform, "CampaignMapWindow");
+            var scroll = Build.Add<ScrollRect>("Map", map.transform);
+            Build.Set(map, "_slots", Enumerable.Range(0, 13).Select(i => Build.Add<LevelSlot>("Level" + i, scroll.transform)).ToArray());
+
             // The castle's own buttons: the fight button opens the campaign map.
             var menu = Object.FindObjectOfType<StartSessionWindow>();
             tutorial.FightButton.AddComponent<Button>().onClick.AddPersistentCall(menu, nameof(StartSessionWindow.OnCampaignPressed));

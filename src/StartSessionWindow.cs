@@ -61,9 +61,8 @@ public class StartSessionWindow : Window
     {
         var prefs = LocalPlayerPrefs.Data;
         var collection = new Deck(UnitsConfig.Instance.GetAllUnitsDeck()).Subtract(prefs.PlayerDeck);
-        Get<DeckBuilderWindow>().SetUp(prefs.MaxDeckSize, false, null, DeckBuilderWindow.SaveDeckToPrefsHandler,
+        Show<DeckBuilderWindow>().SetUp(prefs.MaxDeckSize, false, null, DeckBuilderWindow.SaveDeckToPrefsHandler,
             new Deck(prefs.PlayerDeck), collection, prefs.FoodCapacity);
-        Show<DeckBuilderWindow>();
     }
 
     public void OnSettingsPressed()
