@@ -102,19 +102,18 @@ namespace LineWars.Host
             Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).ToList();
 
         /// <summary>
-        /// An active object by its path or by a name no other active object has; "#n" picks the
-        /// n-th of several objects with the same path, as list prints them.
+        /// An active object by its path, or by the end of a path (a name) that no other active
+        /// object shares; "#n" picks the n-th of several, as list prints them.
         /// </summary>
         private static GameObject Find(string name)
         {
             var hash = name.LastIndexOf('#');
-            var index = hash > 0 ? int.Parse(name.Substring(hash + 1)) : 0;
+            var index = hash > 0 ? int.Parse(name.Substring(hash + 1)) : -1;
             if (hash > 0) name = name.Substring(0, hash);
-            var byPath = Active().Where(g => PathOf(g) == name).ToList();
-            if (byPath.Count > index) return byPath[index];
-            var byName = Active().Where(g => g.name == name).ToList();
-            if (byName.Count == 1) return byName[0];
-            throw new ArgumentException(byName.Count == 0 ? "No active object " + name : "Several objects named " + name + ": " + string.Join(", ", byName.Select(NameOf)));
+            var found = Active().Where(g => PathOf(g) == name).ToList();
+            if (found.Count == 0) found = Active().Where(g => PathOf(g).EndsWith("/" + name) || g.name == name).ToList();
+            if (index >= 0 && index < found.Count || index < 0 && found.Count == 1) return found[Math.Max(index, 0)];
+            throw new ArgumentException(found.Count == 0 ? "No active object " + name : "Several objects named " + name + ": " + string.Join(", ", found.Select(NameOf)));
         }
 
         private static string NameOf(GameObject go)
