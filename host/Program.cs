@@ -15,10 +15,7 @@ namespace LineWars.Host
     {
         public static void Main()
         {
-            Prefabs.Register();
-            SceneManager.Register(0, Scenes.Boot);
-            SceneManager.Register(1, Scenes.Game);
-            SceneManager.LoadScene(0);
+            Start();
 
             string line;
             while ((line = Console.ReadLine()) != null)
@@ -34,6 +31,15 @@ namespace LineWars.Host
                     Console.WriteLine("Exception: " + e);
                 }
             }
+        }
+
+        /// <summary>What the engine does at launch: the prefabs, the scenes, then the boot scene.</summary>
+        public static void Start()
+        {
+            Prefabs.Register();
+            SceneManager.Register(0, Scenes.Boot);
+            SceneManager.Register(1, Scenes.Game);
+            SceneManager.LoadScene(0);
         }
 
         private static bool Run(string[] parts)
