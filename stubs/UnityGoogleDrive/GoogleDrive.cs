@@ -24,19 +24,12 @@ namespace UnityGoogleDrive
 {
     using UnityGoogleDrive.Data;
 
-    public class RequestError
-    {
-        public string Message;
-        public void LogError() => Debug.LogError(Message);
-        public override string ToString() => Message;
-    }
-
     public abstract class GoogleDriveRequest
     {
         public bool IsDone { get; protected set; }
         public float Progress => IsDone ? 1f : 0f;
         public bool IsError => Error != null;
-        public RequestError Error { get; protected set; }
+        public string Error { get; protected set; }
 
         internal static string Folder
         {
@@ -68,7 +61,7 @@ namespace UnityGoogleDrive
                 }
                 catch (Exception e)
                 {
-                    Error = new RequestError {Message = e.Message};
+                    Error = e.Message;
                 }
                 IsDone = true;
                 OnDone?.Invoke(ResponseData);

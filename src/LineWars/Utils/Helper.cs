@@ -40,6 +40,11 @@ namespace LineWars.Utils
             return result;
         }
 
+        public static void LogError(this string message)
+        {
+            Debug.LogError(message);
+        }
+
         public static Vector3 SetZ(this Vector3 v, float z)
         {
             v.z = z;
