@@ -170,10 +170,7 @@ namespace UnityEngine
             _upFrame = Time.frameCount + 1;
             _held = false;
         }
-        public static bool GetKeyDown(KeyCode key) => false;
     }
-
-    public enum KeyCode { None, Escape, Space, Return }
 
     public static class Screen
     {

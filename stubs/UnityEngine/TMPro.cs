@@ -6,7 +6,6 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public enum TextAlignmentOptions { Left, Center, Right, Justified }
 
     public class TMP_Text : MaskableGraphic
     {
@@ -14,7 +13,6 @@ namespace TMPro
         public float fontSize = 36;
         public bool enableAutoSizing;
         public bool richText = true;
-        public TextAlignmentOptions alignment;
 
         public virtual string text { get => m_text; set => m_text = value ?? ""; }
         public float alpha { get => color.a; set => color = new Color(color.r, color.g, color.b, value); }

@@ -111,18 +111,6 @@ namespace UnityEngine.UI
         public void SetNativeSize() { }
     }
 
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture;
-    }
-
-    public class Text : MaskableGraphic
-    {
-        public string text = "";
-        public int fontSize = 14;
-        public TextAnchor alignment;
-    }
-
     public class Selectable : UIBehaviour
     {
         public bool interactable = true;
@@ -140,25 +128,6 @@ namespace UnityEngine.UI
         public void OnPointerClick(PointerEventData eventData)
         {
             if (isActiveAndEnabled && IsInteractable()) onClick.Invoke();
-        }
-    }
-
-    public class Toggle : Selectable
-    {
-        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
-
-        public ToggleEvent onValueChanged = new ToggleEvent();
-        [SerializeField] private bool m_IsOn;
-
-        public bool isOn
-        {
-            get => m_IsOn;
-            set
-            {
-                if (m_IsOn == value) return;
-                m_IsOn = value;
-                onValueChanged.Invoke(value);
-            }
         }
     }
 
@@ -184,7 +153,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public float normalizedValue { get => Mathf.InverseLerp(minValue, maxValue, value); set => this.value = Mathf.Lerp(minValue, maxValue, value); }
         public void SetValueWithoutNotify(float input) => m_Value = Mathf.Clamp(input, minValue, maxValue);
     }
 
@@ -203,18 +171,6 @@ namespace UnityEngine.UI
         public void StopMovement() { }
     }
 
-    public class LayoutGroup : UIBehaviour { }
-    public class HorizontalLayoutGroup : LayoutGroup { }
-    public class VerticalLayoutGroup : LayoutGroup { }
-    public class GridLayoutGroup : LayoutGroup { }
-    public class ContentSizeFitter : UIBehaviour { }
-    public class Mask : UIBehaviour { public bool showMaskGraphic = true; }
-
-    public static class LayoutRebuilder
-    {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
-    }
 }
 
 namespace UnityEngine.Networking
