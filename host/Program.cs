@@ -20,11 +20,9 @@ namespace LineWars.Host
             string line;
             while ((line = Console.ReadLine()) != null)
             {
-                var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
-                if (parts.Length == 0) continue;
                 try
                 {
-                    if (!Run(parts)) break;
+                    if (!Run(line)) break;
                 }
                 catch (Exception e)
                 {
@@ -42,8 +40,11 @@ namespace LineWars.Host
             SceneManager.LoadScene(0);
         }
 
-        private static bool Run(string[] parts)
+        /// <summary>Runs one typed command; false for quit.</summary>
+        public static bool Run(string line)
         {
+            var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) return true;
             var arg = parts.Length > 1 ? parts[1] : "";
             switch (parts[0])
             {
@@ -86,12 +87,17 @@ namespace LineWars.Host
             var data = new PointerEventData(EventSystem.current) {position = target.transform.position};
             if (action == "down" || action == "click")
             {
-                Input.PointerDown(data.position);
+                Input.PointerDown(data.position, target);
                 foreach (var h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+            }
+            if (action == "down")
+            {
+                // A press that is held starts a drag, which `up` on another object drops there.
+                foreach (var h in target.GetComponents<IDragHandler>()) h.OnDrag(data);
             }
             if (action == "up" || action == "click")
             {
-                Input.PointerUp(data.position);
+                Input.PointerUp(data.position, target);
                 foreach (var h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
             }
             if (action == "click")

@@ -36,7 +36,7 @@ namespace LineWars.Host
             factory.enemyInput = Build.Add<InputSystem>("EnemyInput", factory.transform);
             factory.baseCardViewPool = Resources.Load<CardViewPool>("Pools/CardViewPool");
 
-            Build.Add<ManaStarsSystem>("ManaStarsSystem", null);
+            Build.Set(Build.Add<ManaStarsSystem>("ManaStarsSystem", null), "_starPool", Resources.Load<ManaStarPool>("Pools/ManaStarPool"));
             Build.Add<EnemyTurnsView>("EnemyTurnsView", null);
             Build.Add<FadeTransition>("FadeTransition", canvases.WindowsCanvas.transform);
             Build.Add<TutorialController>("TutorialController", null);
@@ -47,7 +47,9 @@ namespace LineWars.Host
             battle.EnemyHand.gameObject.AddComponent<CameraAnchor>();
             for (var i = 0; i < 3; i++)
             {
-                battle.Lines.Add(Build.Add<LineView>("Line" + i, battle.transform));
+                var line = Build.Add<LineView>("Line" + i, battle.transform);
+                line.gameObject.AddComponent<Collider2D>();
+                battle.Lines.Add(line);
             }
 
             var tutorial = Build.Add<TutorialVisualController>("TutorialVisualController", canvases.WindowsCanvas.transform);
@@ -68,7 +70,7 @@ namespace LineWars.Host
             Build.Set(map, "_slots", Enumerable.Range(0, 13).Select(i => Build.Add<LevelSlot>("Level" + i, scroll.transform)).ToArray());
 
             // The castle's own buttons: the fight button opens the campaign map.
-            var menu = Object.FindObjectOfType<StartSessionWindow>();
+            var menu = castle.GetComponentInChildren<StartSessionWindow>(true);
             tutorial.FightButton.AddComponent<Button>().onClick.AddPersistentCall(menu, nameof(StartSessionWindow.OnCampaignPressed));
             tutorial.DeckBuilderButton.AddComponent<Button>().onClick.AddPersistentCall(menu, nameof(StartSessionWindow.OnDeckPressed));
             Build.Go("Icon", tutorial.DeckBuilderButton.transform);

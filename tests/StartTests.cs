@@ -13,10 +13,7 @@ namespace LineWars.Tests
         [Fact]
         public void FirstRunGoesFromBootThroughLoadingIntoTheFirstTutorialBattle()
         {
-            var data = Path.Combine(Path.GetTempPath(), "linewars-start-" + Guid.NewGuid());
-            Environment.SetEnvironmentVariable("LINEWARS_DATA", data);
-
-            Host.Program.Start();
+            var data = Scene.Start();
             for (var i = 0; i < 10; i++) Engine.Frame();
             Assert.True(Window.Get<CampaignLoadingWindow>().IsShown);
             Assert.Equal("Session0", TutorialController.Instance.Current.Id);

@@ -61,6 +61,20 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// What quitting the player does: every object and loaded asset is gone, so a next launch
+        /// in the same process (a test's) starts as a new run does.
+        /// </summary>
+        public static void Quit()
+        {
+            foreach (var root in Roots()) Destroy(root);
+            Persistent.Clear();
+            Coroutines.Clear();
+            Timers.Clear();
+            PendingDestroy.Clear();
+            Resources.UnloadAll();
+        }
+
         internal static MethodInfo FindMethod(Type type, string name)
         {
             if (Methods.TryGetValue((type, name), out var m)) return m;

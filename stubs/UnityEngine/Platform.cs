@@ -1,6 +1,6 @@
 // Stand-in for the engine's platform services: Debug (the console, written to standard output),
 // Application (persistentDataPath from the LINEWARS_DATA setting), PlayerPrefs (a JSON file under
-// persistentDataPath), Input (no presses), Screen, Physics2D (no colliders), Gizmos (no drawing).
+// persistentDataPath), Input (no presses), Screen, Physics2D (the colliders under the host's pointer), Gizmos (no drawing).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -157,16 +157,21 @@ namespace UnityEngine
         /// <summary>True in the frame of a host tap, which always lands on an object.</summary>
         internal static bool TappedThisFrame => _downFrame == Time.frameCount || _upFrame == Time.frameCount;
 
-        public static void PointerDown(Vector3 position)
+        /// <summary>The object under the host's pointer, which Physics2D reports.</summary>
+        internal static GameObject PointerTarget { get; private set; }
+
+        public static void PointerDown(Vector3 position, GameObject target = null)
         {
             mousePosition = position;
+            PointerTarget = target;
             _downFrame = Time.frameCount + 1;
             _held = true;
         }
 
-        public static void PointerUp(Vector3 position)
+        public static void PointerUp(Vector3 position, GameObject target = null)
         {
             mousePosition = position;
+            PointerTarget = target;
             _upFrame = Time.frameCount + 1;
             _held = false;
         }
@@ -181,7 +186,14 @@ namespace UnityEngine
     /// <summary>No physics: no collider is ever found.</summary>
     public static class Physics2D
     {
-        public static int OverlapPointNonAlloc(Vector2 point, Collider2D[] results) => 0;
+        /// <summary>The colliders of the object under the host's pointer, wherever the point is.</summary>
+        public static int OverlapPointNonAlloc(Vector2 point, Collider2D[] results)
+        {
+            var hits = Input.PointerTarget != null ? Input.PointerTarget.GetComponents<Collider2D>() : new Collider2D[0];
+            var count = Math.Min(hits.Length, results.Length);
+            Array.Copy(hits, results, count);
+            return count;
+        }
     }
 
     /// <summary>Editor drawing, which draws nothing here.</summary>

@@ -172,6 +172,12 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(asset.name)) asset.name = Path.GetFileName(path);
         }
 
+        internal static void UnloadAll()
+        {
+            foreach (var asset in Loaded.Values) asset.Destroyed = true;
+            Loaded.Clear();
+        }
+
         internal static string PathOf(Object o) => Loaded.FirstOrDefault(p => ReferenceEquals(p.Value, o)).Key;
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using LineWars.Model;
+using LineWars.Utils;
 using UnityEngine;
 
 namespace LineWars.Controller
@@ -48,12 +49,12 @@ namespace LineWars.Controller
             {
                 LeftDeck.Add(card);
                 // Dictionary.Add throws on a duplicate ID hash within one side.
-                _leftCardsDict.Add(card.ID.GetHashCode(), card);
+                _leftCardsDict.Add(card.ID.StableHash(), card);
             }
             else
             {
                 RightDeck.Add(card);
-                _rightCardsDict.Add(card.ID.GetHashCode(), card);
+                _rightCardsDict.Add(card.ID.StableHash(), card);
             }
             
             if(card.Spell != null)

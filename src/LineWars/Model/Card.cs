@@ -2,6 +2,7 @@ namespace LineWars.Model {
 
   using System.Collections;
   using System.Collections.Generic;
+  using LineWars.Utils;
 
   public class Card {
     public readonly System.Collections.Generic.Stack<Unit> Units = new System.Collections.Generic.Stack<Unit>();
@@ -50,7 +51,7 @@ namespace LineWars.Model {
     public int Hash {
       get {
         if(_hash == 0) {
-          _hash = ID.GetHashCode();
+          _hash = ID.StableHash();
         }
         return _hash;
       }

@@ -2,6 +2,7 @@ namespace LineWars.Model {
 
   using System;
   using UnityEngine;
+  using LineWars.Utils;
 
 
   public class Spell {
@@ -28,7 +29,7 @@ namespace LineWars.Model {
       CastDuration = castDuration;
       // Card index and side are mixed into the hash so the same spell on two cards or sides hashes
       // differently.
-      Hash = (Name + cardIndex + side).GetHashCode();
+      Hash = (Name + cardIndex + side).StableHash();
       StartMana = Mathf.RoundToInt(manaCost * startMana);
       CurrentManaPool = StartMana;
     }

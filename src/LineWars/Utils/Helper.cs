@@ -15,6 +15,20 @@ namespace LineWars.Utils
         }
 
         /// <summary>
+        /// A string hash that is the same in every process, unlike string.GetHashCode, so ids
+        /// made from it can be saved and sent.
+        /// </summary>
+        public static int StableHash(this string text)
+        {
+            unchecked
+            {
+                var hash = (int)2166136261;
+                foreach (var c in text) hash = (hash ^ c) * 16777619;
+                return hash;
+            }
+        }
+
+        /// <summary>
         /// True while the mouse pointer is over a UI object.
         /// </summary>
         public static bool isPointerOverGUI => EventSystem.current != null && EventSystem.current.IsPointerOverGameObject();

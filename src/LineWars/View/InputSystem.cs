@@ -30,7 +30,7 @@ namespace LineWars.View
 		public CardView DraggedCard { get; private set; }
 		public event Action OnUnitSpawned;
 		protected List<CardView> _cards;
-		private bool _active;
+		private bool _active = true;
 
 		public bool Active
 		{
