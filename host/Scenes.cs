@@ -1,11 +1,13 @@
 // The start's scenes: what the boot scene (index 0) and the game scene (index 1) hold.
 using System.Linq;
 using LineWars.Meta;
+using LineWars.Model;
 using LineWars.Network;
 using LineWars.UI;
 using LineWars.Utils;
 using LineWars.View;
 using SwiftSpriteAnimator;
+using UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -73,8 +75,17 @@ namespace LineWars.Host
             var menu = castle.GetComponentInChildren<StartSessionWindow>(true);
             tutorial.FightButton.AddComponent<Button>().onClick.AddPersistentCall(menu, nameof(StartSessionWindow.OnCampaignPressed));
             tutorial.DeckBuilderButton.AddComponent<Button>().onClick.AddPersistentCall(menu, nameof(StartSessionWindow.OnDeckPressed));
-            Build.Go("Icon", tutorial.DeckBuilderButton.transform);
+            Build.Set(tutorial.DeckBuilderButton.AddComponent<DeckFoodNotification>(), "_icon", Build.Go("Icon", tutorial.DeckBuilderButton.transform));
             Build.Go("Label", tutorial.DeckBuilderButton.transform);
+            // The deck builder's filters, one for each archetype, in the container the window
+            // shows and hides.
+            var builder = Build.Get<DeckBuilderWindow>(canvases.WindowsCanvas.transform, "DeckBuilderWindow");
+            var filters = builder.transform.Find("filtersContainer");
+            filters.SetParent(builder.DeckBuilder.transform, false);
+            foreach (UnitArchetype archetype in System.Enum.GetValues(typeof(UnitArchetype)))
+            {
+                Build.Add<CardArchetypeFilter>(archetype + "Filter", filters).Archetype = archetype;
+            }
             var loading = Build.Get<CampaignLoadingWindow>(canvases.WindowsCanvas.transform, "CampaignLoadingWindow").transform;
             Build.Go("bubble", loading.Find("panel"));
             loading.Find("loadingBar").SetParent(Build.Go("loadingBarFrame", loading).transform, false);

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Base of every window. A window is found in the scene by its type, also while it is hidden, and
-/// is initialised once, on first use.
+/// is initialised once, when it is first shown and its children are active.
 /// </summary>
 public abstract class Window : MonoBehaviour
 {
@@ -39,7 +39,6 @@ public abstract class Window : MonoBehaviour
             Windows[window.GetWindowType()] = window;
         }
 
-        window.EnsureInit();
         return (T)window;
     }
 
@@ -69,8 +68,8 @@ public abstract class Window : MonoBehaviour
 
     public virtual void Show()
     {
-        EnsureInit();
         gameObject.SetActive(true);
+        EnsureInit();
         transform.SetAsLastSibling();
         IsShown = true;
         OnShow();
