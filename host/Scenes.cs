@@ -67,6 +67,10 @@ namespace LineWars.Host
                 Build.Add(type, type.Name, type == typeof(StartSessionWindow) ? castle.transform : canvases.WindowsCanvas.transform, false);
             }
 
+            // The battle's pause button, and the fast-forward button that speeds the game while held.
+            Build.Button(battle.transform, "PauseButton", Build.Get<PauseWindow>(canvases.WindowsCanvas.transform, "PauseWindow"), nameof(PauseWindow.Pause));
+            Build.Add<FastForwardButton>("FastForwardButton", battle.transform);
+
             var map = Build.Get<CampaignMapWindow>(canvases.WindowsCanvas.transform, "CampaignMapWindow");
             var scroll = Build.Add<ScrollRect>("Map", map.transform);
             Build.Set(map, "_slots", Enumerable.Range(0, 13).Select(i => Build.Add<LevelSlot>("Level" + i, scroll.transform)).ToArray());

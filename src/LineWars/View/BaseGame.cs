@@ -196,6 +196,7 @@ namespace LineWars.View
 
         protected virtual void OnEnemyTurnsProcessed(Unit unit, Line line)
         {
+            EnemyTurnsView.Instance.UpdateCards();
         }
 
         /// <summary>

@@ -23,6 +23,7 @@ namespace LineWars.View
 
         public void OnPointerDown(PointerEventData eventData)
         {
+            _inputSystem.ClickSpell(_card, eventData.pointerId);
         }
 
         public void OnDrag(PointerEventData eventData)

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using LineWars.Model;
+using LineWars.UI;
+using LineWars.View;
+using Xunit;
+
+namespace LineWars.Tests
+{
+    public class BattleControlsTests
+    {
+        [Fact]
+        public void AReadySpellTappedOnItsCardIsCastOnALaneAndPauseStopsTheGame()
+        {
+            Scene.Start(Scene.Veteran("Mage", "Militia"));
+            Scene.Run("frames 30", "click LocalGame", "frames 60");
+            var game = Game.Current;
+            var cast = new List<string>();
+            game.Simulation.AbilityController.OnAbilityTriggered += (ability, targets) => cast.Add(ability.Data.Name);
+
+            // The left hand's Mage and Militia and the right hand's Mage meet on the first lane.
+            Scene.Run("click PlayerHand/Card(Clone)#0", "frames 3", "click Line0", "frames 3",
+                "click PlayerHand/Card(Clone)#1", "frames 3", "click Line0", "frames 3",
+                "down EnemyHand/Card(Clone)#1", "frames 3", "up Line0", "frames 60");
+            var spell = game.Simulation.DeckController.GetDeck(BattleSide.Left)[0].Spell;
+            var mana = spell.CurrentManaPool;
+            Assert.True(mana >= spell.ManaCost);
+
+            Scene.Run("click PlayerHand/Card(Clone)/spellRect#0", "frames 3", "click Line0", "frames 20");
+            Assert.Contains("Fireball", cast);
+            Assert.True(spell.CurrentManaPool < mana);
+
+            Scene.Run("click PauseButton", "frames 3");
+            var frame = game.Simulation.Frame;
+            Scene.Run("frames 60");
+            Assert.True(Window.Get<PauseWindow>().IsShown);
+            Assert.Equal(frame, game.Simulation.Frame);
+            Scene.Run("click Resume", "frames 30");
+            Assert.True(game.Simulation.Frame > frame);
+        }
+    }
+}
