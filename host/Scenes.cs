@@ -90,8 +90,11 @@ namespace LineWars.Host
             {
                 Build.Add<CardArchetypeFilter>(archetype + "Filter", filters).Archetype = archetype;
             }
+            Build.Set(Build.Get<BetaWindow>(canvases.WindowsCanvas.transform, "BetaWindow"), "_storeRatingURL", "https://example.com/linewars/rate");
             var loading = Build.Get<CampaignLoadingWindow>(canvases.WindowsCanvas.transform, "CampaignLoadingWindow").transform;
             Build.Go("bubble", loading.Find("panel"));
+            // The start button is the group the window fades in once the battle is ready.
+            loading.Find("Okay").SetParent(loading.Find("startButton"), false);
             loading.Find("loadingBar").SetParent(Build.Go("loadingBarFrame", loading).transform, false);
 
             Build.Add<LineWars.View.Game>("Game", null);

@@ -22,6 +22,7 @@ namespace LineWars.Tests
             if (prefs != null) PlayerPrefs.SetString(typeof(LocalPlayerPrefsContainer) + "_data", JsonUtility.ToJson(prefs));
             LocalPlayerPrefs.Instance.LoadFromUnityPlayerPrefs();
             EventManager.RemoveAllListeners();
+            Meta.TutorialController.Sessions.Clear();
             Program.Start();
             return data;
         }

@@ -117,7 +117,17 @@ namespace UnityEngine.UI
         public bool interactable = true;
         public Graphic targetGraphic;
         public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
-        public bool IsInteractable() => interactable && enabled;
+        /// <summary>As in the engine, a CanvasGroup above that is not interactable turns the control off.</summary>
+        public bool IsInteractable()
+        {
+            for (var t = transform; t != null; t = t.parent)
+            {
+                var group = t.GetComponent<CanvasGroup>();
+                if (group != null && !group.interactable) return false;
+                if (group != null && group.ignoreParentGroups) break;
+            }
+            return interactable && enabled;
+        }
     }
 
     public class Button : Selectable, IPointerClickHandler

@@ -175,11 +175,14 @@ namespace LineWars.Meta
                 LocalPlayerPrefs.Instance.SaveToUnityPlayerPrefs();
                 Window.Show<CampaignVictoryWindow>().SetCallback(() =>
                 {
-                    // After the last session the counter goes back to 0 and the player returns to
-                    // the castle. That reset is done only in memory and is not saved here.
+                    // After the last session the counter goes back to 0, the tutorial and its
+                    // campaign's levels count as completed, and the player returns to the castle.
                     if (LocalPlayerPrefs.Data.TutorialStep >= TutorialController.Sessions.Count)
                     {
                         LocalPlayerPrefs.Data.TutorialStep = 0;
+                        LocalPlayerPrefs.Data.TutorialCompleted = true;
+                        LocalPlayerPrefs.Instance.FindCampaign("Tutorial").Levels.ForEach(l => l.State = Campaign.LevelState.Completed);
+                        LocalPlayerPrefs.Instance.SaveToUnityPlayerPrefs();
                         Game.ShowCastle();
                         Window.Show<BetaWindow>();
                     }

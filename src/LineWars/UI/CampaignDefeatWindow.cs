@@ -19,7 +19,8 @@ namespace LineWars.UI
         }
 
         /// <summary>
-        /// A set callback replaces the default return to the campaign map.
+        /// A set callback replaces the default return to the campaign map once; it is cleared
+        /// after use.
         /// </summary>
         public void OnContinueClick()
         {
@@ -27,6 +28,7 @@ namespace LineWars.UI
             if (_callback != null)
             {
                 _callback();
+                _callback = null;
                 return;
             }
             

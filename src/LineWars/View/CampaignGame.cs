@@ -117,6 +117,8 @@ namespace LineWars.View
 			var window = Window.Get<DeckBuilderWindow>();
 			window.Quit();
 			CampaignLoadingWindow.StartLoading(_pendingLevel, _pendingCampaign);
+			// Quitting the builder showed its fallback, the map, which the battle replaces.
+			Window.Hide<CampaignMapWindow>();
 		}
 
 		private static void OnDeckChanged(Deck deck)
