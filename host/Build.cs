@@ -16,7 +16,7 @@ namespace LineWars.Host
     public static class Build
     {
         private const int MaxDepth = 3;
-        private static readonly Regex ButtonMethod = new Regex("^(On\\w*(Click|Pressed)|Press\\w+|GoBack|Save|Play|Delete|Upload|TogglePlay|SpeedUp|SpeedDown|ScrollLeft|ScrollRight|Clear)$");
+        private static readonly Regex ButtonMethod = new Regex("^(On\\w*(Click|Pressed)|Press\\w+|GoBack|Save|Play|Delete|Upload|Stop|SpeedUp|SpeedDown|ScrollLeft|ScrollRight|Clear)$");
         private static Transform _prefabs;
         private static readonly Dictionary<Type, Component> Registered = new Dictionary<Type, Component>();
 

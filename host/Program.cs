@@ -2,12 +2,14 @@
 // scene, runs the player loop and reads typed commands that stand for the player's taps.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using LineWars.View;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace LineWars.Host
 {
@@ -69,6 +71,9 @@ namespace LineWars.Host
                         Console.WriteLine(PathOf(text.gameObject) + ": " + text.text);
                     }
                     break;
+                case "type" when Find(arg).GetComponent<Slider>() != null:
+                    Drag(Find(arg), float.Parse(parts.Length > 2 ? parts[2] : "0", CultureInfo.InvariantCulture));
+                    break;
                 case "type":
                     var field = Find(arg).GetComponent<TMP_InputField>();
                     field.text = parts.Length > 2 ? parts[2] : "";
@@ -108,6 +113,22 @@ namespace LineWars.Host
             {
                 Console.WriteLine("Unknown command " + action);
             }
+        }
+
+        /// <summary>
+        /// A drag of a slider's handle to the value: the drag begins, the value follows the
+        /// pointer, the release shows in the next frame, and the drag ends once that frame has run.
+        /// </summary>
+        private static void Drag(GameObject target, float value)
+        {
+            var data = new PointerEventData(EventSystem.current) {position = target.transform.position};
+            foreach (var h in target.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
+            target.GetComponent<Slider>().value = value;
+            Input.PointerUp(data.position, target);
+            Engine.NextFrame(() =>
+            {
+                foreach (var h in target.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
+            });
         }
 
         private static List<GameObject> Active() =>

@@ -63,8 +63,10 @@ namespace LineWars.Host
 
             foreach (var type in typeof(Window).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Window)) && !t.IsAbstract))
             {
-                // The castle menu belongs to the castle and goes with it when a battle starts.
-                Build.Add(type, type.Name, type == typeof(StartSessionWindow) ? castle.transform : canvases.WindowsCanvas.transform, false);
+                // The castle menu belongs to the castle and goes with it when a battle starts; the
+                // replay controls belong to the battle and go with it back to the castle.
+                var parent = type == typeof(StartSessionWindow) ? castle.transform : type == typeof(RecordPlayerWindow) ? battle.transform : canvases.WindowsCanvas.transform;
+                Build.Add(type, type.Name, parent, false);
             }
 
             // The battle's pause button, and the fast-forward button that speeds the game while held.
@@ -91,6 +93,18 @@ namespace LineWars.Host
                 Build.Add<CardArchetypeFilter>(archetype + "Filter", filters).Archetype = archetype;
             }
             Build.Set(Build.Get<BetaWindow>(canvases.WindowsCanvas.transform, "BetaWindow"), "_storeRatingURL", "https://example.com/linewars/rate");
+            // The replay's play and pause buttons toggle it; its slider seeks while dragged.
+            var player = Build.Get<RecordPlayerWindow>(battle.transform, "RecordPlayerWindow").transform;
+            Build.Get<Button>(player, "playButton").onClick.AddPersistentCall(player.GetComponent<RecordPlayerWindow>(), nameof(RecordPlayerWindow.TogglePlay));
+            Build.Get<Button>(player, "pauseButton").onClick.AddPersistentCall(player.GetComponent<RecordPlayerWindow>(), nameof(RecordPlayerWindow.TogglePlay));
+            var drag = player.Find("timeSlider").gameObject.AddComponent<EventTrigger>();
+            foreach (var (id, method) in new[] {(EventTriggerType.BeginDrag, nameof(RecordPlayerWindow.BeginDragSlider)), (EventTriggerType.EndDrag, nameof(RecordPlayerWindow.EndDragSlider))})
+            {
+                var entry = new EventTrigger.Entry {eventID = id};
+                entry.callback.AddPersistentCall(player.GetComponent<RecordPlayerWindow>(), method);
+                drag.triggers.Add(entry);
+            }
+
             var loading = Build.Get<CampaignLoadingWindow>(canvases.WindowsCanvas.transform, "CampaignLoadingWindow").transform;
             Build.Go("bubble", loading.Find("panel"));
             // The start button is the group the window fades in once the battle is ready.

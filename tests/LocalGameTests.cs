@@ -11,16 +11,8 @@ namespace LineWars.Tests
         public void BothHandsPlayALocalGameToTheGameOverWindow()
         {
             Scene.Start(Scene.Veteran("Militia", "Militia", "Militia", "Bowman", "Bowman", "Mage"));
-            Scene.Run("frames 30", "click LocalGame", "frames 60");
+            Scene.PlayLocalGame();
             var game = Assert.IsType<LocalPvpGame>(Game.Current);
-
-            // The left hand taps a card, then a lane in a later frame; the right hand drags.
-            for (var i = 0; i < 6; i++)
-            {
-                Scene.Run($"click PlayerHand/Card(Clone)#{i % 3}", "frames 3", $"click Line{i % 3}", "frames 30",
-                    $"down EnemyHand/Card(Clone)#{i % 3}", "frames 3", $"up Line{(i + 1) % 3}", "frames 300");
-            }
-            Scene.Run("frames 1500");
 
             var inputs = game.Simulation.Record.Inputs;
             Assert.Contains(inputs, n => n.Side == BattleSide.Left && n.Type == InputType.Unit);

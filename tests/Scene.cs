@@ -36,6 +36,21 @@ namespace LineWars.Tests
             return prefs;
         }
 
+        /// <summary>
+        /// A local game from the castle to its end: the left hand taps a card, then a lane in a
+        /// later frame; the right hand drags.
+        /// </summary>
+        public static void PlayLocalGame()
+        {
+            Run("frames 30", "click LocalGame", "frames 60");
+            for (var i = 0; i < 6; i++)
+            {
+                Run($"click PlayerHand/Card(Clone)#{i % 3}", "frames 3", $"click Line{i % 3}", "frames 30",
+                    $"down EnemyHand/Card(Clone)#{i % 3}", "frames 3", $"up Line{(i + 1) % 3}", "frames 300");
+            }
+            Run("frames 1500");
+        }
+
         public static void Run(params string[] commands)
         {
             foreach (var command in commands) Program.Run(command);

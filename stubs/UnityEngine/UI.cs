@@ -49,6 +49,34 @@ namespace UnityEngine.EventSystems
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) { }
     }
 
+    public enum EventTriggerType { BeginDrag, EndDrag }
+
+    /// <summary>Calls the scene's callbacks for the drag events it receives.</summary>
+    public class EventTrigger : MonoBehaviour, IBeginDragHandler, IEndDragHandler
+    {
+        [Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
+
+        [Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        public List<Entry> triggers = new List<Entry>();
+
+        public void OnBeginDrag(PointerEventData eventData) => Raise(EventTriggerType.BeginDrag, eventData);
+        public void OnEndDrag(PointerEventData eventData) => Raise(EventTriggerType.EndDrag, eventData);
+
+        private void Raise(EventTriggerType id, BaseEventData data)
+        {
+            foreach (var entry in triggers)
+            {
+                if (entry.eventID == id) entry.callback.Invoke(data);
+            }
+        }
+    }
+
     public abstract class BaseRaycaster : UIBehaviour
     {
         public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);

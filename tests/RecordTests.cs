@@ -1,0 +1,36 @@
+using System.IO;
+using System.Linq;
+using LineWars.View;
+using Xunit;
+
+namespace LineWars.Tests
+{
+    public class RecordTests
+    {
+        /// <summary>The lanes each side has captured, which decide the winner.</summary>
+        private static string Captured()
+        {
+            var lines = Game.Current.Simulation.LineController;
+            return string.Concat(lines.RightLines.Select(l => l.Occupied ? "L" : "-")) + string.Concat(lines.LeftLines.Select(l => l.Occupied ? "R" : "-"));
+        }
+
+        [Fact]
+        public void ASavedLocalGameReplaysToTheSameWinnerAtTheSameFrame()
+        {
+            var data = Scene.Start(Scene.Veteran("Militia", "Militia", "Militia", "Bowman", "Bowman", "Mage"));
+            Scene.PlayLocalGame();
+            var frame = Game.Current.Simulation.Frame;
+            var original = Captured();
+            Assert.Contains(2, new[] {original.Count(c => c == 'L'), original.Count(c => c == 'R')});
+
+            Scene.Run("type recordNameField duel", "click SaveRecordWindow/Save", "frames 5", "click ExitToMainMenu", "frames 60");
+            Assert.True(File.Exists(Path.Combine(data, "Records", "duel.json")));
+
+            Scene.Run("click Records", "frames 5", "click itemPrefab(Clone)/Play", "frames 3000");
+            Assert.IsType<RecordedGame>(Game.Current);
+            Assert.False(Game.Current.Simulation.IsActive);
+            Assert.Equal(frame, Game.Current.Simulation.Frame);
+            Assert.Equal(original, Captured());
+        }
+    }
+}
