@@ -26,7 +26,8 @@ namespace LineWars.Host
             Build.Add<Camera>("Main Camera", null).tag = "MainCamera";
             Build.Add<EventSystem>("EventSystem", null);
             Build.Add<SpriteAnimatorManager>("SpriteAnimatorManager", null);
-            Build.Add<SwiftConsole>("SwiftConsole", null);
+            var console = Build.Add<SwiftConsole>("SwiftConsole", null);
+            Build.Button(console.transform, "Close", console, nameof(SwiftConsole.Hide));
             Build.Add<NetworkListener>("NetworkListener", null);
             var canvases = Build.Add<CanvasManager>("CanvasManager", null);
 
@@ -103,6 +104,25 @@ namespace LineWars.Host
                 var entry = new EventTrigger.Entry {eventID = id};
                 entry.callback.AddPersistentCall(player.GetComponent<RecordPlayerWindow>(), method);
                 drag.triggers.Add(entry);
+            }
+
+            // The settings: a button for each language of the term table, the player's name, the
+            // cheat button, and the config sync panel shown while cheats are on.
+            var settings = Build.Get<SettingsWindow>(canvases.WindowsCanvas.transform, "SettingsWindow").transform;
+            foreach (var code in I2.Loc.LocalizationManager.GetAllLanguagesCode())
+            {
+                Build.Set(Build.Add<LanguageButton>(code, settings), "_language", code);
+            }
+            Build.Add<PlayerNameField>("PlayerNameField", settings);
+            Build.Add<CheatButton>("CheatButton", settings);
+            var sync = Build.Add<CheatElement>("ConfigSync", settings).transform;
+            foreach (ConfigDownloadButton.ConfigType type in System.Enum.GetValues(typeof(ConfigDownloadButton.ConfigType)))
+            {
+                var button = Build.Add<ConfigDownloadButton>(type + "Sync", sync);
+                Build.Set(button, "_type", type);
+                button.transform.Find("successImg").name = "successImage";
+                button.transform.Find("errorImg").name = "errorImage";
+                button.transform.Find("inProgressImg").name = "progressImage";
             }
 
             var loading = Build.Get<CampaignLoadingWindow>(canvases.WindowsCanvas.transform, "CampaignLoadingWindow").transform;

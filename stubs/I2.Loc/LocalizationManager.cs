@@ -1,5 +1,6 @@
 // Stand-in for the I2 Localization manager: terms and their translations per language code come
-// from the term table Resources/I2Languages.json ({"terms": {"key": {"en": "...", ...}}}).
+// from the term table Resources/I2Languages.json ({"terms": {"key": {"en": "...", ...}}}); the
+// chosen language is kept in the player prefs.
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
@@ -15,7 +16,26 @@ namespace I2.Loc
 
         private static TermTable _table;
 
-        public static string CurrentLanguageCode { get; set; } = "en";
+        /// <summary>The chosen language is remembered in the player prefs, as the manager does.</summary>
+        public static string CurrentLanguageCode
+        {
+            get => UnityEngine.PlayerPrefs.GetString("I2 Language", "en");
+            set => UnityEngine.PlayerPrefs.SetString("I2 Language", value);
+        }
+
+        /// <summary>Every language code the term table has a text in, in order of first use.</summary>
+        public static List<string> GetAllLanguagesCode()
+        {
+            var codes = new List<string>();
+            foreach (var languages in Table.terms.Values)
+            {
+                foreach (var code in languages.Keys)
+                {
+                    if (!codes.Contains(code)) codes.Add(code);
+                }
+            }
+            return codes;
+        }
 
         private static TermTable Table
         {
