@@ -60,7 +60,7 @@ namespace LineWars.Host
                     {
                         if (go.GetComponents<IEventSystemHandler>().Any()) Console.WriteLine("tap: " + NameOf(go));
                     }
-                    foreach (var window in UnityEngine.Object.FindObjectsOfType<Window>().Where(w => w.IsShown && w.isActiveAndEnabled))
+                    foreach (var window in UnityEngine.Object.FindObjectsOfType<Window>().Where(w => w.IsShown && w.isActiveAndEnabled && Drawn(w.gameObject)))
                     {
                         Console.WriteLine("window: " + window.name);
                     }
@@ -132,7 +132,18 @@ namespace LineWars.Host
         }
 
         private static List<GameObject> Active() =>
-            Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).ToList();
+            Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).Where(Drawn).ToList();
+
+        /// <summary>False under a canvas that is turned off: nothing of it is drawn or taps.</summary>
+        private static bool Drawn(GameObject go)
+        {
+            for (var t = go.transform; t != null; t = t.parent)
+            {
+                var canvas = t.GetComponent<Canvas>();
+                if (canvas != null && !canvas.enabled) return false;
+            }
+            return true;
+        }
 
         /// <summary>
         /// An active object by its path, or by the end of a path (a name) that no other active

@@ -65,8 +65,10 @@ namespace LineWars.Host
             foreach (var type in typeof(Window).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Window)) && !t.IsAbstract))
             {
                 // The castle menu belongs to the castle and goes with it when a battle starts; the
-                // replay controls belong to the battle and go with it back to the castle.
-                var parent = type == typeof(StartSessionWindow) ? castle.transform : type == typeof(RecordPlayerWindow) ? battle.transform : canvases.WindowsCanvas.transform;
+                // replay controls belong to the battle and go with it back to the castle; the online
+                // battle's names are on the gameplay canvas, which the game turns off at the end.
+                var parent = type == typeof(StartSessionWindow) ? castle.transform : type == typeof(RecordPlayerWindow) ? battle.transform :
+                    type == typeof(NetworkBattleWindow) ? canvases.GamePlayCanvas.transform : canvases.WindowsCanvas.transform;
                 Build.Add(type, type.Name, parent, false);
             }
 

@@ -201,8 +201,9 @@ namespace LineWars.Network
             {
                 _loadingWindow.SetStatusText("Waiting for player...");
 
-                // Seed is in the range 0 to 999; the guest picks it and the host echoes it back.
-                SendHandShake(Random.Range(0, 1000));
+                // Seed is in the range 1 to 999 (0 means no seed); the guest picks it and the host
+                // echoes it back.
+                SendHandShake(Random.Range(1, 1000));
             }
         }
 

@@ -21,8 +21,8 @@ namespace LineWars.View
 
 		public NetworkGame(Handshake handshake, NetworkGameSettings settings) : base
 		(
-			 handshake.Side == BattleSide.Left ? LocalPlayerPrefs.Data.PlayerDeck : handshake.Deck,
 			 handshake.Side == BattleSide.Left ? handshake.Deck : LocalPlayerPrefs.Data.PlayerDeck,
+			 handshake.Side == BattleSide.Left ? LocalPlayerPrefs.Data.PlayerDeck : handshake.Deck,
 			 handshake.Side.Opposite(),
 			 handshake.RandomSeed,
 			 settings.LinesAmount,
