@@ -90,24 +90,28 @@ namespace LineWars.Host
         private static void Tap(string action, GameObject target)
         {
             var data = new PointerEventData(EventSystem.current) {position = target.transform.position};
+            // Under a canvas whose raycaster is turned off the tap reaches no handler; the press
+            // itself still counts.
+            var raycaster = target.GetComponentInParent<GraphicRaycaster>();
+            T[] On<T>() => raycaster == null || raycaster.enabled ? target.GetComponents<T>() : new T[0];
             if (action == "down" || action == "click")
             {
                 Input.PointerDown(data.position, target);
-                foreach (var h in target.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+                foreach (var h in On<IPointerDownHandler>()) h.OnPointerDown(data);
             }
             if (action == "down")
             {
                 // A press that is held starts a drag, which `up` on another object drops there.
-                foreach (var h in target.GetComponents<IDragHandler>()) h.OnDrag(data);
+                foreach (var h in On<IDragHandler>()) h.OnDrag(data);
             }
             if (action == "up" || action == "click")
             {
                 Input.PointerUp(data.position, target);
-                foreach (var h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+                foreach (var h in On<IPointerUpHandler>()) h.OnPointerUp(data);
             }
             if (action == "click")
             {
-                foreach (var h in target.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+                foreach (var h in On<IPointerClickHandler>()) h.OnPointerClick(data);
             }
             else if (action != "down" && action != "up")
             {

@@ -44,6 +44,11 @@ namespace LineWars.Host
             Build.Add<FadeTransition>("FadeTransition", canvases.WindowsCanvas.transform);
             Build.Add<TutorialController>("TutorialController", null);
             var castle = Build.Add<CastleView>("CastleView", null);
+            // Each canvas takes taps through its GraphicRaycaster, as a Unity canvas does.
+            foreach (var canvas in new[] {canvases.GamePlayCanvas, canvases.WindowsCanvas, castle.gameObject.AddComponent<Canvas>()})
+            {
+                canvas.gameObject.AddComponent<GraphicRaycaster>();
+            }
 
             var battle = Build.Add<BattleView>("BattleView", null);
             battle.PlayerHand.gameObject.AddComponent<CameraAnchor>();

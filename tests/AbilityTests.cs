@@ -45,6 +45,30 @@ namespace LineWars.Tests
         }
 
         [Fact]
+        public void ASpellThatKillsTheLastEnemyEndsTheBattle()
+        {
+            var b = new Battle();
+            var source = Battle.NewUnit("Monk", UnitArchetype.Mage, melee: 0);
+            source.ManaEmitAmount = 30;
+            var card = b.AddCard(BattleSide.Left, source, 1);
+            var bolt = ArmorBoost(0);
+            bolt.TargetStat = TargetStat.HP;
+            bolt.Effect = AbilityEffect.Reduce;
+            bolt.SideFilter = SideFilter.Enemy;
+            bolt.Value = 5000;
+            card.Spell = new Spell("Bolt", 30, 0, 20, BattleSide.Left, new Ability(source, BattleSide.Left, bolt), 0f);
+            var soldier = b.AddCard(BattleSide.Right, Battle.NewUnit("Soldier", UnitArchetype.Soldier, hp: 3000, melee: 0), 1);
+            b.Start();
+            b.Spawn(card, BattleSide.Left, 0);
+            b.Spawn(soldier, BattleSide.Right, 0);
+            b.RunUntil(() => card.Spell.CurrentManaPool >= card.Spell.ManaCost);
+
+            b.Sim.ScheduleInputWithDelay(new InputNode(InputType.Spell, card.Spell.Hash, 0, BattleSide.Left));
+            b.RunUntil(() => false, 100);
+            Assert.Equal(BattleSide.Left, b.Winner);
+        }
+
+        [Fact]
         public void SpellOnLaneWithoutOwnUnitsFails()
         {
             var b = new Battle();
@@ -59,14 +83,14 @@ namespace LineWars.Tests
             Assert.Equal(30, card.Spell.CurrentManaPool);
         }
 
-        [Fact]
-        public void DeathTriggerHitsOnlyEnemiesOnItsLane()
+        /// <summary>A left bomber whose death blasts the enemies on its lane, facing a right monster.</summary>
+        private static Battle BomberAgainstMonster(int blast)
         {
             var b = new Battle();
             var bomber = Battle.NewUnit("Bomber", UnitArchetype.Soldier, hp: 10);
             var data = new AbilityData
             {
-                Name = "Blast", Value = 25, Trigger = Trigger.OnDeath, TargetStat = TargetStat.HP, Effect = AbilityEffect.Reduce,
+                Name = "Blast", Value = blast, Trigger = Trigger.OnDeath, TargetStat = TargetStat.HP, Effect = AbilityEffect.Reduce,
                 SideFilter = SideFilter.Enemy, LineFilter = LineFilter.CurrentLine,
                 DistanceFilter = new[] {DistanceFilter.None}, UnitStateFilter = new[] {UnitStateFilter.Alive}
             };
@@ -77,13 +101,32 @@ namespace LineWars.Tests
             b.Start();
             b.Spawn(left, BattleSide.Left, 0);
             b.Spawn(right, BattleSide.Right, 0);
+            return b;
+        }
 
+        [Fact]
+        public void DeathTriggerHitsOnlyEnemiesOnItsLane()
+        {
+            var b = BomberAgainstMonster(25);
             var killed = false;
             EventManager.OnUnitKilled += u => killed |= u.Name == "Bomber";
             b.RunUntil(() => killed);
 
             var monster = b.Sim.ActiveUnits.Find(u => u.Side == BattleSide.Right);
             Assert.Equal(1000 - 25 - 5, monster.CurrentHp);
+        }
+
+        [Fact]
+        public void BothSidesRunningOutInOneFrameEndTheBattleOnce()
+        {
+            // The bomber's blast kills the last monster in the frame the bomber dies.
+            var b = BomberAgainstMonster(2000);
+            var ends = 0;
+            EventManager.OnSessionEnded += _ => ends++;
+            b.RunUntil(() => false);
+
+            Assert.Empty(b.Sim.LineController.RightLines[0].AliveUnits);
+            Assert.Equal(1, ends);
         }
 
         [Fact]

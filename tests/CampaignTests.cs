@@ -41,6 +41,22 @@ namespace LineWars.Tests
         }
 
         [Fact]
+        public void ATutorialMessageTakesTheTapsUntilItIsDismissed()
+        {
+            var prefs = Scene.Veteran();
+            prefs.TutorialCompleted = false;
+            prefs.TutorialStep = 4;
+            Scene.Start(prefs);
+            Scene.Run("frames 60", "click Campaign", "frames 10");
+            Assert.True(TutorialVisualController.Instance.IsInAction);
+            Assert.False(Window.Get<CampaignMapWindow>().IsShown);
+
+            Scene.Run("click messageBox", "frames 60", "click Campaign", "frames 10");
+            Assert.False(TutorialVisualController.Instance.IsInAction);
+            Assert.True(Window.Get<CampaignMapWindow>().IsShown);
+        }
+
+        [Fact]
         public void WinningTheLastTutorialSessionCompletesTheTutorialAndShowsTheCastle()
         {
             var prefs = Scene.Veteran("Militia", "Bowman", "Mage");

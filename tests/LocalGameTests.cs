@@ -1,4 +1,5 @@
 using System.Linq;
+using LineWars.Controller;
 using LineWars.Model;
 using LineWars.View;
 using Xunit;
@@ -18,6 +19,24 @@ namespace LineWars.Tests
             Assert.Contains(inputs, n => n.Side == BattleSide.Left && n.Type == InputType.Unit);
             Assert.Contains(inputs, n => n.Side == BattleSide.Right && n.Type == InputType.Unit);
             Assert.False(game.Simulation.IsActive);
+            Assert.True(Window.Get<LocalPVPGameOverWindow>().IsShown);
+        }
+
+        [Fact]
+        public void ABattleWhoseLastUnitsDieInCapturesEndsOnce()
+        {
+            Scene.Start(Scene.Veteran("Militia"));
+            Scene.Run("frames 30", "click LocalGame", "frames 60", "click PlayerHand/Card(Clone)", "frames 3", "click Line0", "frames 1",
+                "down EnemyHand/Card(Clone)", "frames 3", "up Line1");
+            var ends = 0;
+            var captured = 0;
+            EventManager.OnSessionEnded += _ => ends++;
+            EventManager.OnLineOccupied += _ => captured = Game.Current.Simulation.Frame;
+            Scene.Run("frames 3000");
+
+            Assert.True(Game.Current.Simulation.LineController.RightLines[0].Occupied);
+            Assert.InRange(Game.Current.Simulation.Frame - captured, 1, 5);
+            Assert.Equal(1, ends);
             Assert.True(Window.Get<LocalPVPGameOverWindow>().IsShown);
         }
 

@@ -40,6 +40,7 @@ namespace LineWars.Controller
             }
             
             EventManager.OnUnitKilled += OnUnitKilled;
+            EventManager.OnUnitTookDamage += OnUnitTookDamage;
             EventManager.OnLineOccupied += OnLineOccupied;
         }
 
@@ -89,11 +90,21 @@ namespace LineWars.Controller
         }
 
         /// <summary>
+        /// A spell's damage kills without OnUnitKilled.
+        /// </summary>
+        private void OnUnitTookDamage(Unit unit)
+        {
+            if (!unit.Alive)
+                _unitDeathFrame = Simulation.Frame;
+        }
+
+        /// <summary>
         /// Spawn queues on both sides of the lane go back to their cards once the lane becomes
-        /// occupied.
+        /// occupied. The capture also kills every unit on the lane.
         /// </summary>
         private void OnLineOccupied(Line line)
         {
+            _unitDeathFrame = Simulation.Frame;
             ReturnUnitsFromQueueToDeck(line.OppositeLine);
             ReturnUnitsFromQueueToDeck(line);
         }
@@ -123,8 +134,7 @@ namespace LineWars.Controller
                 rightUnitsAvailable += card.UnitsAvailable;
             }
 
-            // Only the left side's win is gated by CanBeOver. If both sides run out on the same
-            // frame, End may be called twice.
+            // Only the left side's win is gated by CanBeOver.
             if (rightUnitsAvailable == 0 && _lineController.GetAliveUnitsCount(BattleSide.Right) == 0 &&
                 Simulation.CanBeOver())
             {

@@ -153,6 +153,11 @@ namespace LineWars.Controller
 
         public void End(BattleSide winner)
         {
+            if (!IsActive)
+            {
+                return;
+            }
+
             IsActive = false;
             EventManager.InvokeSessionEnded(winner);
         }
