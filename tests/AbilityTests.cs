@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using LineWars.Controller;
 using SideFilter = LineWars.Model.SideFilter;
 using LineFilter = LineWars.Model.LineFilter;
@@ -26,6 +27,8 @@ namespace LineWars.Tests
             var card = b.AddCard(BattleSide.Left, source, 1);
             card.Spell = new Spell("Shield", 30, 0, 20, BattleSide.Left, new Ability(source, BattleSide.Left, ArmorBoost(30)), 0f);
             b.AddCard(BattleSide.Right, Battle.NewUnit("Soldier", UnitArchetype.Soldier), 1);
+            var emitted = new List<int>();
+            EventManager.OnUnitSpawned += (u, _) => u.OnManaEmitted += emitted.Add;
             b.Start();
             b.Spawn(card, BattleSide.Left, 0);
 
@@ -42,6 +45,8 @@ namespace LineWars.Tests
             b.RunUntil(() => monk.Armor.Value == 0, 40);
             Assert.Equal(0, monk.Armor.Value);
             Assert.Empty(monk.AffectedAbilities);
+            b.RunUntil(() => emitted.Count > 0);
+            Assert.Equal(1, emitted[0]);
         }
 
         [Fact]
@@ -136,6 +141,51 @@ namespace LineWars.Tests
             Assert.Equal(DistanceFilter.None, parser[""]);
             Assert.Equal(DistanceFilter.None, parser["Nowhere"]);
             Assert.Equal(new[] {DistanceFilter.Radius, DistanceFilter.FromEnemyCamp}, parser.GetValues("Radius, FromEnemyCamp"));
+        }
+
+        [Fact]
+        public void PercentMaxHpBoostExpiresBackToTheBase()
+        {
+            var b = new Battle();
+            var source = Battle.NewUnit("Monk", UnitArchetype.Mage);
+            source.ManaEmitAmount = 30;
+            var card = b.AddCard(BattleSide.Left, source, 1);
+            var vigour = ArmorBoost(30);
+            vigour.TargetStat = TargetStat.MaxHP;
+            vigour.ValueType = Model.ValueType.Percentage;
+            vigour.Value = 10;
+            card.Spell = new Spell("Vigour", 30, 0, 20, BattleSide.Left, new Ability(source, BattleSide.Left, vigour), 0f);
+            b.AddCard(BattleSide.Right, Battle.NewUnit("Soldier", UnitArchetype.Soldier), 1);
+            b.Start();
+            b.Spawn(card, BattleSide.Left, 0);
+            b.RunUntil(() => card.Spell.CurrentManaPool >= card.Spell.ManaCost);
+            var monk = b.Sim.ActiveUnits[0];
+
+            b.Sim.ScheduleInputWithDelay(new InputNode(InputType.Spell, card.Spell.Hash, 0, BattleSide.Left));
+            b.RunUntil(() => monk.MaxHp > 100);
+            Assert.Equal(110, monk.MaxHp);
+            b.RunUntil(() => monk.AffectedAbilities.Count == 0, 40);
+            Assert.Equal(100, monk.MaxHp);
+        }
+
+        [Fact]
+        public void AttackingStateFilterKeepsOnlyAttackingUnits()
+        {
+            var b = new Battle();
+            var card = b.AddCard(BattleSide.Left, Battle.NewUnit("Soldier", UnitArchetype.Soldier), 2);
+            b.AddCard(BattleSide.Right, Battle.NewUnit("Soldier", UnitArchetype.Soldier), 1);
+            b.Start(lines: 2);
+            b.Spawn(card, BattleSide.Left, 0);
+            b.Spawn(card, BattleSide.Left, 0);
+            var alive = b.Sim.LineController.LeftLines[0].AliveUnits;
+            b.RunUntil(() => alive.Count == 2);
+            alive[1].IsAttacking = true;
+            var data = ArmorBoost(0);
+            data.UnitStateFilter = new[] {UnitStateFilter.Attacking};
+
+            var targets = new List<Unit>();
+            b.Sim.AbilityController.FillAbilityTargets(new Ability(alive[0], BattleSide.Left, data), targets, 0, BattleSide.Left);
+            Assert.Equal(new[] {alive[1]}, targets);
         }
     }
 }

@@ -126,5 +126,21 @@ namespace LineWars.Tests
             b.RunUntil(() => false, 5);
             Assert.Equal(BattleSide.Left, b.Winner);
         }
+
+        [Fact]
+        public void LaneQueriesListEveryAliveUnitOnce()
+        {
+            var b = new Battle();
+            var left = b.AddCard(BattleSide.Left, Battle.NewUnit("Soldier", UnitArchetype.Soldier, hp: 1000, melee: 0), 2);
+            var right = b.AddCard(BattleSide.Right, Battle.NewUnit("Soldier", UnitArchetype.Soldier, hp: 1000, melee: 0), 1);
+            b.Start();
+            b.Spawn(left, BattleSide.Left, 0);
+            b.Spawn(left, BattleSide.Left, 0);
+            b.Spawn(right, BattleSide.Right, 0);
+            b.RunUntil(() => b.Sim.LineController.LeftLines[0].AliveUnits.Count == 2 && b.Sim.LineController.RightLines[0].AliveUnits.Count == 1);
+
+            Assert.Equal(3, b.Sim.LineController.GetUnits(0).Count);
+            Assert.Equal(2, b.Sim.LineController.GetAllUnits(BattleSide.Left).Count);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using LineWars.Model;
 using LineWars.View;
 using Xunit;
 
@@ -31,6 +32,26 @@ namespace LineWars.Tests
             Assert.False(Game.Current.Simulation.IsActive);
             Assert.Equal(frame, Game.Current.Simulation.Frame);
             Assert.Equal(original, Captured());
+        }
+
+        [Fact]
+        public void AReplayRunsTheActionsScheduledDuringIt()
+        {
+            var b = new Battle();
+            var card = b.AddCard(BattleSide.Left, Battle.NewUnit("Soldier", UnitArchetype.Soldier), 2);
+            b.AddCard(BattleSide.Right, Battle.NewUnit("Soldier", UnitArchetype.Soldier), 1);
+            b.Start();
+            b.Spawn(card, BattleSide.Left, 0);
+            b.RunUntil(() => b.Sim.Record.Inputs.Count > 0);
+            var record = b.Sim.Record.Copy();
+            record.NextInput = record.Inputs[0];
+            record.Inputs.RemoveAt(0);
+
+            var replay = b.Start();
+            var ran = false;
+            replay.ScheduleAction(() => ran = true, 5, BattleSide.Right);
+            for (var i = 0; i < 10; i++) replay.Update(record);
+            Assert.True(ran);
         }
     }
 }

@@ -179,10 +179,9 @@ namespace LineWars.Controller
 				{
 					ApplyAbilityToUnit(cast, target);
 				}
-			}
 
-			// Fires even when no target passed, and it passes the unfiltered list.
-			OnAbilityTriggered?.Invoke(ability, targets);
+				OnAbilityTriggered?.Invoke(ability, _unitFilterBuffer);
+			}
 		}
 
 		public void TriggerAbility(Ability ability, Unit target, int lineIndex)
@@ -214,9 +213,9 @@ namespace LineWars.Controller
 		private bool IsAbilityReady(Ability ability)
 		{
 			// The roll is only made for chance values from 1 to 99; 0 or 100 and above always
-			// pass. Next(0,100) gives 0 to 99, so a chance of 30 passes on rolls 0 to 30, which is
-			// 31 out of 100.
-			if (ability.Data.Chance > 0 && ability.Data.Chance < 100 && _random.Next(0, 100) > ability.Data.Chance)
+			// pass. Next(0,100) gives 0 to 99, so a chance of 30 passes on rolls 0 to 29, which is
+			// 30 out of 100.
+			if (ability.Data.Chance > 0 && ability.Data.Chance < 100 && _random.Next(0, 100) >= ability.Data.Chance)
 			{
 				return false;
 			}

@@ -58,8 +58,8 @@ namespace LineWars.Controller
                         if (pair.AfterCombatDelayTimer <= 0)
                         {
                             pair.Attacker.IsAttacking = false;
-                            pair.Defender.IsAttacking = false;
                             shouldRemove = true;
+                            _combatPairPool.Return(pair);
                         }
                     }
 
@@ -72,7 +72,7 @@ namespace LineWars.Controller
             if (shouldRemove)
             {
                 // The predicate matches the condition that set shouldRemove, so pairs still
-                // counting down are kept.
+                // counting down are kept; the removed ones are already back in the pool.
                 _activeCombatPairs.RemoveAll(p => !p.CanCombat && p.AfterCombatDelayTimer <= 0);
             }
         }
@@ -247,10 +247,10 @@ namespace LineWars.Controller
                 {
                     KillUnit(defender);
                 }
-            }
 
-            EventManager.InvokeUnitDamagedOtherUnit(pair);
-            EventManager.InvokeUnitTookDamage(defender);
+                EventManager.InvokeUnitDamagedOtherUnit(pair);
+                EventManager.InvokeUnitTookDamage(defender);
+            }
         }
 
         public bool IsBeingAttacked(Unit unit)

@@ -75,24 +75,20 @@ namespace LineWars.Controller
         }
 
         /// <summary>
-        /// Interleaves left and right units pairwise and walks only as far as the left line's
-        /// count, so the right line needs at least as many alive units.
+        /// Interleaves left and right units pairwise, then adds the rest of the longer line.
         /// </summary>
         public List<Unit> GetUnits(int lineIndex)
         {
             _unitBuffer.Clear();
-            for (int i = 0; i < LeftLines[lineIndex].AliveUnits.Count; i++)
+            for (int i = 0; i < Math.Max(LeftLines[lineIndex].AliveUnits.Count, RightLines[lineIndex].AliveUnits.Count); i++)
             {
-                _unitBuffer.Add(LeftLines[lineIndex].AliveUnits[i]);
-                _unitBuffer.Add(RightLines[lineIndex].AliveUnits[i]);
+                if (i < LeftLines[lineIndex].AliveUnits.Count) _unitBuffer.Add(LeftLines[lineIndex].AliveUnits[i]);
+                if (i < RightLines[lineIndex].AliveUnits.Count) _unitBuffer.Add(RightLines[lineIndex].AliveUnits[i]);
             }
 
             return _unitBuffer;
         }
 
-        /// <summary>
-        /// Each line's units are added twice, so every unit appears two times in the result.
-        /// </summary>
         public List<Unit> GetAllUnits(BattleSide side)
         {
             _unitBuffer.Clear();
@@ -100,15 +96,13 @@ namespace LineWars.Controller
             {
                 var line = GetLine((short)i, side);
                 _unitBuffer.AddRange(line.AliveUnits);
-                _unitBuffer.AddRange(line.AliveUnits);
             }
 
             return _unitBuffer;
         }
 
         /// <summary>
-        /// Removing while indexing forward shifts the next unit into slot i, so that unit is
-        /// skipped this pass and is dropped on a later frame.
+        /// Removing shifts the next unit into slot i, so the index steps back to check it too.
         /// </summary>
         private void RemoveDeadUnits(IList<Unit> units)
         {
@@ -119,6 +113,7 @@ namespace LineWars.Controller
                 if (!unit.Alive)
                 {
                     units.Remove(unit);
+                    i--;
                 }
             }
         }

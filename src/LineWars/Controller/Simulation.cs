@@ -295,6 +295,7 @@ namespace LineWars.Controller
             }
 
             Frame++;
+            ExecutePendingActions();
         }
 
         public void Update()

@@ -26,12 +26,12 @@ namespace LineWars.Controller
         private void OnUnitKilled(Unit unit)
         {
             // A killed own unit still behind the spawn point blocks spawning for 30; any other
-            // kill resets the delay to 1.
+            // kill blocks it for 1 unless a longer block is running.
             if (unit.Side == _side && unit.Position < 0)
             {
                 _spawnDelayTimer = 30;
             }
-            else
+            else if (_spawnDelayTimer < 1)
             {
                 _spawnDelayTimer = 1;
             }

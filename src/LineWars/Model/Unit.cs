@@ -33,12 +33,9 @@ namespace LineWars.Model {
       OnAttackStarted?.Invoke(unit);
     }
 
-    /// <summary>
-    /// The event carries ManaEmitRate, not ManaEmitAmount.
-    /// </summary>
     public void EmitMana()
     {
-      OnManaEmitted?.Invoke(ManaEmitRate);
+      OnManaEmitted?.Invoke(ManaEmitAmount);
     }
 
     /// <summary>

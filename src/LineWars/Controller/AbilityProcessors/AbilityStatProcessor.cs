@@ -1,3 +1,4 @@
+using System;
 using LineWars.Model;
 using UnityEngine;
 
@@ -34,9 +35,8 @@ namespace LineWars.Controller.AbilityProcessors
             }
             else if (ability.Data.TargetStat == TargetStat.MaxHP)
             {
-                // Returns false even though MaxHp has changed.
                 target.MaxHp += ability.GetValue(target.MaxHp);
-                return false;
+                return true;
             }
             else if (ability.Data.TargetStat == TargetStat.MeleeDamage)
             {
@@ -103,10 +103,9 @@ namespace LineWars.Controller.AbilityProcessors
             }
             else if (ability.Data.TargetStat == TargetStat.MaxHP)
             {
-                // The percentage base is the MaxHp at removal time, which already includes the
-                // bonus, so a percent value removes more than it added. Example: 10% of 100 adds
-                // 10, then 10% of 110 removes 11.
-                target.MaxHp -= ability.GetValue(target.MaxHp);
+                // The percentage base is the MaxHp before the bonus. Example: 10% of 100 adds 10,
+                // and 110 * 100 / 110 gives back the base 100, so 10 is removed.
+                target.MaxHp -= ability.GetValue((int)Math.Round(target.MaxHp * 100m / (100 + ability.Data.Value)));
             }
             else if (ability.Data.TargetStat == TargetStat.MeleeDamage)
             {
