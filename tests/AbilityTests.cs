@@ -187,5 +187,22 @@ namespace LineWars.Tests
             b.Sim.AbilityController.FillAbilityTargets(new Ability(alive[0], BattleSide.Left, data), targets, 0, BattleSide.Left);
             Assert.Equal(new[] {alive[1]}, targets);
         }
+
+        [Fact]
+        public void ACardOfAUnitWithAnAbilityButNoSpellArmsEachUnitForItsSide()
+        {
+            var container = BaseConfig<UnitsConfig, UnitContainer>.Find("MonkNoSpell");
+            container.Ability = "Heal";
+            try
+            {
+                var card = View.CardView.CreateCard("MonkNoSpell", 0, BattleSide.Right, 2);
+                Assert.Null(card.Spell);
+                Assert.All(card.Units, u => Assert.Equal(BattleSide.Right, u.Ability.OwnerSide));
+            }
+            finally
+            {
+                container.Ability = "";
+            }
+        }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -84,6 +85,12 @@ namespace LineWars.Tests
             Both(20);
             Assert.IsType<NetworkGame>(Game.Current);
             Assert.Contains(other.Run("print NetworkBattleWindow"), l => l.EndsWith("enemyName: Player"));
+
+            // Our first input reaches its frame before its ack comes; the second waits for its own.
+            Scene.Run("click PlayerHand/Card(Clone)#0", "frames 3", "click Line0", "frames 12", "click PlayerHand/Card(Clone)#1", "frames 3", "click Line0");
+            Thread.Sleep(20);
+            Both(12);
+            Assert.Equal(2, Game.Current.Simulation.Record.Inputs.Count(i => !i.IsVisualOnly && i.Side == Game.Current.PlayerSide));
 
             for (var k = 0; k < 8; k++)
             {

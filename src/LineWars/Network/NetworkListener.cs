@@ -156,8 +156,8 @@ namespace LineWars.Network
                     game.ProcessInputAck((short)content);
                     break;
                 case HANDSHAKE:
-                    // The handshake travels as ASCII-encoded JSON bytes, matching SendHandShake.
-                    var serializedHandshake = Encoding.ASCII.GetString((byte[]) content);
+                    // The handshake travels as UTF-8-encoded JSON bytes, matching SendHandShake.
+                    var serializedHandshake = Encoding.UTF8.GetString((byte[]) content);
                     var handshake = JsonConvert.DeserializeObject<Handshake>(serializedHandshake);
                     
                     HandleHandshake(handshake);
@@ -238,7 +238,7 @@ namespace LineWars.Network
                             };
             
 
-            var serializedHandshake = Encoding.ASCII.GetBytes(JsonConvert.SerializeObject(handshake));
+            var serializedHandshake = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(handshake));
             PhotonNetwork.RaiseEvent(HANDSHAKE, serializedHandshake, true, _eventOptions);
         }
 

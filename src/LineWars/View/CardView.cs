@@ -191,6 +191,7 @@ namespace LineWars.View
             _archetypeIcon.sprite = BaseConfig<SpriteConfig, Sprite>.Find(unit.Archetype + "_archetype");
             card.OnUnitsAmountChanged += OnUnitsAmountChanged;
             _colorValue = 1f;
+            _isTransparent = false;
             SetSortingLayer("UI");
             SetColorValue(_colorValue);
             SetUnitsAmountText();
@@ -261,20 +262,19 @@ namespace LineWars.View
             // Each of the amount units is a separate copy of SourceUnit with its own ability.
             for (var i = 0; i < amount; i++)
             {
-                AddUnitToCard(card);
+                AddUnitToCard(card, side);
             }
 
             return card;
         }
 
-        public static void AddUnitToCard(Card card)
+        public static void AddUnitToCard(Card card, BattleSide side)
         {
             var unitContainer = BaseConfig<UnitsConfig, UnitContainer>.Find(card.UnitName);
             var unit = card.SourceUnit.Copy();
 
             var abilityContainer = BaseConfig<AbilityConfig, AbilityContainer>.Find(unitContainer.Ability);
-            // Reads the side from card.Spell, so it needs a card whose Spell is set.
-            unit.Ability = abilityContainer != null ? new Ability(unit, card.Spell.Side, abilityContainer.Data) : null;
+            unit.Ability = abilityContainer != null ? new Ability(unit, side, abilityContainer.Data) : null;
 
             card.AddUnit(unit);
         }

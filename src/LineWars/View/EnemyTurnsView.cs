@@ -79,7 +79,8 @@ namespace LineWars.View
                         }
                     }
 
-                    if (builtUnit > 0)
+                    // A card already shown is refreshed even when none of its units is left.
+                    if (builtUnit > 0 || _activeCards.Exists(c => c.Card == card))
                     {
                         var enemyCard = GetCard(card);
                         enemyCard.gameObject.SetActive(true);

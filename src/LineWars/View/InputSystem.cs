@@ -102,7 +102,11 @@ namespace LineWars.View
 					if (line && line.HighlightObject.activeSelf)
 						Drop(line, DraggedCard, _isSpell);
 					else
+					{
 						CancelDrag();
+						// The ghost stays shown to slide back home below.
+						if (_draggedObject != null) _draggedObject.gameObject.SetActive(true);
+					}
 				}
 			}
 			else if (_draggedObject != null)

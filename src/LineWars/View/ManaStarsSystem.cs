@@ -49,6 +49,7 @@ namespace LineWars.View
                 star.transform.position = Vector3.Lerp(star.transform.position, pos, Time.deltaTime * 30);
                 if (t >= 1) {
                     _activeStars.Remove(star);
+                    i--;
                     star.gameObject.SetActive(false);
                 }
             }

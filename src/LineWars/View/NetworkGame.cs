@@ -125,6 +125,7 @@ namespace LineWars.View
 			{
 				var packet = _scheduledPlayerInputs.Dequeue();
 				_confirmedPlayerInputs.Add(packet);
+				_confirmedBeforeAck++;
 			}
 
 			// The opponent's inputs run before ours, the same order ProcessFrameSync uses.
@@ -169,6 +170,7 @@ namespace LineWars.View
 		private readonly Queue<InputPacket> _scheduledPlayerInputs = new Queue<InputPacket>(32);
 		private NetworkBattleWindow _battleWindow;
 		private bool _sessionEnded;
+		private int _confirmedBeforeAck;
 
 		public void ProcessReceivedPacket(InputPacket packet, BattleSide side)
 		{
@@ -197,7 +199,14 @@ namespace LineWars.View
 
 		public void ProcessInputAck(short frame)
 		{
-			// Acks are matched to queued inputs by arrival order, not by any id.
+			// Acks are matched to queued inputs by arrival order, not by any id; the ack of an input
+			// that was confirmed at its frame before it came is only counted off.
+			if (_confirmedBeforeAck > 0)
+			{
+				_confirmedBeforeAck--;
+				return;
+			}
+
 			if (_scheduledPlayerInputs.Count == 0)
 				return;
 
@@ -261,6 +270,7 @@ namespace LineWars.View
 					{
 						var packet = _scheduledPlayerInputs.Dequeue();
 						_confirmedPlayerInputs.Add(packet);
+						_confirmedBeforeAck++;
 					}
 				}
 

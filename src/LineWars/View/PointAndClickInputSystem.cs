@@ -126,6 +126,7 @@ namespace LineWars.View
             if (_selectedSpell != null && _selectedSpell == card) {
                 _selectedSpell.SelectSpell(false);
                 _selectedSpell = null;
+                return;
             }
             if (card.SpellIsReady) {
                 foreach (var _card in _cards) {

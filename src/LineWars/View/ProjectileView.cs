@@ -86,6 +86,7 @@ namespace LineWars.View
                     _anim.PlayAnimation(_explosionAnimation);
                 }
                 _isProcessing = false;
+                return;
             }
             else if (targetUnitPosOnLine > 0) {
                 // Example: start 10, target 50, position 30 gives 20 / 40 = 0.5.

@@ -28,7 +28,7 @@ namespace LineWars.View
 
         public void OnDrag(PointerEventData eventData)
         {
-            if (_inputSystem.DraggedCard != this && _card.SpellIsReady) {
+            if (_inputSystem.DraggedCard != _card && _card.SpellIsReady) {
                 _inputSystem.StartDraggingCard(_card, eventData.pointerId, true);
             }
         }

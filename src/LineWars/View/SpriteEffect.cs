@@ -22,8 +22,8 @@ namespace LineWars.View
 
         public override void Init()
         {
-            // Init runs once per asset load; the flag is NonSerialized so it resets each session
-            // instead of being saved as true.
+            // Init runs once per asset load, and again to grow a pool that has run empty; the flag
+            // is NonSerialized so it resets each session instead of being saved as true.
             if (_initialized) return;
 
             _initialized = true;
@@ -63,9 +63,8 @@ namespace LineWars.View
 
         public override void Play(Vector3 position, Vector3 euler, bool flip)
         {
-            if (!_initialized) Init();
-            // An empty pool falls back to a fresh instance, which gets no animations added, no
-            // Init and no finish listener, so it never returns to the pool.
+            // An empty pool is filled again with instances set up as in Init.
+            if (!_initialized || _pool.Count == 0) { _initialized = false; Init(); }
             var instance = _pool.Count > 0 ? _pool.Pop() : Instantiate(_prefab);
             instance.gameObject.SetActive(true);
             instance.transform.position = position;
@@ -77,7 +76,7 @@ namespace LineWars.View
 
         public override void Play(Vector3 position, bool flip)
         {
-            if (!_initialized) Init();
+            if (!_initialized || _pool.Count == 0) { _initialized = false; Init(); }
             var instance = _pool.Count > 0 ? _pool.Pop() : Instantiate(_prefab);
             instance.gameObject.SetActive(true);
             instance.transform.position = position;
