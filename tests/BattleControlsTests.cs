@@ -36,6 +36,12 @@ namespace LineWars.Tests
             Assert.Equal(frame, game.Simulation.Frame);
             Scene.Run("click Resume", "frames 30");
             Assert.True(game.Simulation.Frame > frame);
+
+            // A pause held by something else, such as a tutorial message, outlasts the pause window.
+            Scene.Run("click PauseButton", "frames 3", "click MainMenu", "frames 60", "click LocalGame", "frames 60");
+            Game.Current.PauseSimulation();
+            Scene.Run("click PauseButton", "frames 3", "click Resume", "frames 3");
+            Assert.False(Game.Current.Running);
         }
     }
 }

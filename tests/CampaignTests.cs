@@ -73,5 +73,19 @@ namespace LineWars.Tests
             Reload();
             Assert.True(LocalPlayerPrefs.Data.TutorialCompleted);
         }
+
+        [Fact]
+        public void ACampaignLongerThanTheMapFillsEverySlot()
+        {
+            var prefs = Scene.Veteran();
+            var levels = Enumerable.Range(0, 14).Select(i => new LevelData {LevelId = i < 13 ? "Tutorial" + i : "Main1", State = LevelState.Available}).ToList();
+            prefs.Campaigns.Add(new CampaignData {Id = "MainCampaign", Levels = levels});
+            Scene.Start(prefs);
+            var exceptions = 0;
+            Application.logMessageReceived += (message, stack, type) => exceptions += type == LogType.Exception ? 1 : 0;
+            Scene.Run("frames 30", "click FightButton", "frames 10");
+            Assert.True(Window.Get<CampaignMapWindow>().IsShown);
+            Assert.Equal(0, exceptions);
+        }
     }
 }

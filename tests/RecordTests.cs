@@ -27,7 +27,12 @@ namespace LineWars.Tests
             Scene.Run("type recordNameField duel", "click SaveRecordWindow/Save", "frames 5", "click ExitToMainMenu", "frames 60");
             Assert.True(File.Exists(Path.Combine(data, "Records", "duel.json")));
 
-            Scene.Run("click Records", "frames 5", "click itemPrefab(Clone)/Play", "frames 3000");
+            File.WriteAllText(Path.Combine(data, "Records", "broken.json"), "{");
+            var exceptions = 0;
+            UnityEngine.Application.logMessageReceived += (message, stack, type) => exceptions += type == UnityEngine.LogType.Exception ? 1 : 0;
+            Scene.Run("click Records", "frames 5");
+            Assert.Equal(0, exceptions);
+            Scene.Run("click itemPrefab(Clone)/Play", "frames 3000");
             Assert.IsType<RecordedGame>(Game.Current);
             Assert.False(Game.Current.Simulation.IsActive);
             Assert.Equal(frame, Game.Current.Simulation.Frame);

@@ -27,17 +27,15 @@ namespace LineWars.Meta
             Game.Current.PauseSimulation();
             if (_message != null)
             {
-                TutorialMessage tutMsg = new TutorialMessage(_message, _delay, () => { Game.Current.ResumeSimulation(); _done = true; });
+                TutorialMessage tutMsg = new TutorialMessage(_message, _delay, () => { Game.Current.ResumeSimulation(); _done = true; _afterMessageAction?.Invoke(); });
                 Singleton<TutorialVisualController>.Instance.ShowMessage(tutMsg);
             }
             else
             {
                 _done = true;
                 Game.Current.ResumeSimulation();
+                _afterMessageAction?.Invoke();
             }
-
-            // Runs right away, not after the message closes, whatever the field name says.
-            _afterMessageAction?.Invoke();
         }
 
         public override bool IsCompleted()

@@ -38,14 +38,14 @@ namespace LineWars.Meta
                 if (Game.Current == null)
                     return true;
 
-                // Fires once the right side has 3 or fewer units left. _spawned is set before the
-                // lane check, so a negative lane skips the spawn for good.
+                // Fires once the right side has 3 or fewer units left and has an active lane; with
+                // none it tries again on the next poll.
                 if (!_spawned && Game.Current.Simulation.DeckController.GetAvailableUnitAmount(BattleSide.Right) <= 3)
                 {
-                    _spawned = true;
                     int rightLineIndex = Game.Current.Simulation.LineController.GetActiveLineIndex(BattleSide.Right);
                     if (rightLineIndex < 0)
                         return false;
+                    _spawned = true;
 
                     SpawnUnit("DonkeyRider", BattleSide.Right, rightLineIndex);
                     SpawnUnit("Bowman", BattleSide.Right, rightLineIndex);

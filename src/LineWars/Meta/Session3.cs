@@ -24,6 +24,7 @@ namespace LineWars.Meta
         {
             base.OnLoadingStarted();
             Singleton<TutorialVisualController>.Instance.ShowBattleStartMessage(false);
+            Window.Get<DeckBuilderWindow>().OnWindowShown.RemoveListener(OnDeckBuilderShown);
         }
 
         public override void OnPrepare()
@@ -33,8 +34,7 @@ namespace LineWars.Meta
             Singleton<TutorialVisualController>.Instance.ShowMovingFinger(action, true);
             Singleton<TutorialVisualController>.Instance.ShowBattleStartMessage(true);
 
-            // This listener is never removed here, so each later opening hides the battle start
-            // message again.
+            // Removed once the battle loads, so later sessions keep their message.
             Window.Get<DeckBuilderWindow>().OnWindowShown.AddListener(OnDeckBuilderShown);
         }
 

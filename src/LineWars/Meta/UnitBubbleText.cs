@@ -20,8 +20,9 @@ namespace LineWars.Meta
             _text.text = Localizator.Translate(msg);
             _unit = unit;
             gameObject.SetActive(true);
-            // Subscribes on each Show. OnDisable and OnDeath unsubscribe, which keeps the handler
-            // count from growing.
+            // Subscribes once however often Show runs. OnDisable and OnDeath unsubscribe, which
+            // keeps the handler count from growing.
+            EventManager.OnUnitKilled -= OnDeath;
             EventManager.OnUnitKilled += OnDeath;
         }
 

@@ -68,6 +68,7 @@ namespace LineWars.UI
                 if (i >= _slots.Length - 1)
                 {
                     LogNotEnoughSlots(campaign);
+                    break;
                 }
                 _slots[i].ConnectTo(_slots[i + 1]);
             }

@@ -40,6 +40,7 @@ namespace LineWars.UI
                     foreach (var card in collection.Slots)
                     {
                         var unit = BaseConfig<UnitsConfig, UnitContainer>.Find(card.UnitId);
+                        if (unit == null) continue;
                         int cost = unit.FoodCost;
 
                         if (cost <= foodLeft)

@@ -17,11 +17,17 @@ namespace LineWars.UI
 
 
         /// <summary>
-        /// Subscribed in Awake and never removed, so inactive buttons also refresh their icon.
+        /// Subscribed in Awake and removed only on destroy, so inactive buttons also refresh their
+        /// icon.
         /// </summary>
         private void Awake()
         {
             Localizator.OnLanguageChanged += OnLanguageChanged;
+        }
+
+        private void OnDestroy()
+        {
+            Localizator.OnLanguageChanged -= OnLanguageChanged;
         }
 
         private void OnLanguageChanged()

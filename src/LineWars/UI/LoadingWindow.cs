@@ -80,7 +80,8 @@ namespace LineWars.UI
             // Cleared before onFinish so a load started inside the callback is not stopped here.
             _routine = null;
             onFinish();
-            Hide();
+            // A load started inside the callback keeps the window shown.
+            if (_routine == null) Hide();
         }
     }
 }

@@ -55,7 +55,8 @@ namespace LineWars.UI
             {
                 // Every message goes through Localizator.Translate, so these English strings
                 // double as keys.
-                SetMessage("Cannot connect to the server.\n" + message);
+                SetMessage("Cannot connect to the server.\n");
+                _messageText.text += message;
             }
             else if (result == NetworkSessionResult.OpponentDisconnect)
             {

@@ -46,6 +46,7 @@ namespace LineWars.UI
         public void OnRestartPressed()
         {
             TutorialController.Instance.PrepareSession(ScriptableObjectJSON<LocalPlayerPrefsContainer, LocalPlayerPrefs>.Data.TutorialStep);
+            _simPaused = false;
             Hide();
         }
 
@@ -78,6 +79,7 @@ namespace LineWars.UI
             Game.FadeAction(() => {
                 Game.Current.TerminateGame();
                 Game.ShowCastle();
+                _simPaused = false;
                 Hide();
 
                 if(ScriptableObjectJSON<LocalPlayerPrefsContainer, LocalPlayerPrefs>.Data.TutorialCompleted == false)

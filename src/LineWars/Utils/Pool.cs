@@ -123,6 +123,7 @@ namespace LineWars.Utils
             _objects.Add(po);
             po.Init();
             po.SetActive(true);
+            po.Pick();
             return po.Object;
         }
 

@@ -71,11 +71,11 @@ namespace LineWars.Utils
             {
                 // Only exact ".json" extensions count, compared case-sensitively.
                 if (Path.GetExtension(file) != EXT) continue;
-                // The empty finally catches nothing, so an unreadable or malformed file stops the
-                // listing there.
+                // An unreadable or malformed file is reported and left out; its row is dropped.
+                RecordItem instance = null;
                 try
                 {
-                    var instance = Instantiate(_itemPrefab);
+                    instance = Instantiate(_itemPrefab);
                     var text = File.ReadAllText(file);
                     instance.SetUp(DeserializeRecord(text), this);
                     instance.transform.SetParent(_container);
@@ -83,7 +83,11 @@ namespace LineWars.Utils
                     instance.gameObject.SetActive(true);
                     _items.Add(instance);
                 }
-                finally { }
+                catch (System.Exception error)
+                {
+                    if (instance != null) Destroy(instance.gameObject);
+                    SwiftConsole.LogError(error.Message);
+                }
             }
 
             // Content height is row height times row count, e.g. 4 rows of 80 give 320.
@@ -94,8 +98,8 @@ namespace LineWars.Utils
                 // Passing OnShow makes a successful save refresh this list.
                 saveWindow.SetCallback(OnShow);
                 saveWindow.MoveToContainer(_saveContainer);
-                _saveContainer.gameObject.SetActive(Game.Current != null && Game.Current.Simulation.Record.Inputs.Count > 0);
             }
+            _saveContainer.gameObject.SetActive(Game.Current != null && Game.Current.Simulation.Record.Inputs.Count > 0);
         }
 
         /// <summary>

@@ -35,7 +35,8 @@ namespace LineWars.Utils
 
 
         /// <summary>
-        /// Editor-time wiring: fills missing references from named children and rebinds Clear once.
+        /// Wiring, in the editor and again on Awake: fills missing references from named children
+        /// and rebinds Clear once.
         /// </summary>
         void OnValidate()
         {
@@ -58,6 +59,7 @@ namespace LineWars.Utils
             // Registers before hiding itself, since a disabled panel is not picked up by the
             // FindObjectOfType fallback.
             _instance = this;
+            OnValidate();
             Application.logMessageReceived += OnLog;
             Hide();
         }

@@ -116,6 +116,8 @@ namespace LineWars.Utils
             {
                 onLoad(null);
             }
+
+            request.Dispose();
         }
 
         /// <summary>
