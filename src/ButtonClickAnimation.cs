@@ -35,6 +35,8 @@ public class ButtonClickAnimation : MonoBehaviour, IPointerDownHandler, IPointer
 
     public void OnPointerDown(PointerEventData eventData)
     {
+        // A bounce still running would overwrite the pressed scale.
+        StopAllCoroutines();
         _animatedTransform.localScale = _originalScale * _scaleDownFactor;
         _pressed = true;
     }

@@ -47,6 +47,8 @@ public class ConfigDownloadButton : MonoBehaviour, IPointerClickHandler
             return;
         }
 
+        // A pending clear of the last result's icons would hide this download's progress.
+        CancelInvoke("DisableIcons");
         _successImg.SetActive(false);
         _errorImg.SetActive(false);
         _inProgressImg.SetActive(true);

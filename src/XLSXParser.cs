@@ -70,7 +70,7 @@ public static class XLSXParser
                         parts = cellText.Split(',');
                         for (int i = 0; i < parts.Length; i++)
                         {
-                            parts[i] = parts[i].Replace(" ", string.Empty);
+                            parts[i] = parts[i].Trim();
                         }
                     }
 
@@ -78,7 +78,8 @@ public static class XLSXParser
                 }
                 else if (!string.IsNullOrEmpty(cellText))
                 {
-                    field.SetValue(item, cellText);
+                    // Other fields (string, bool, double, long, enums) take the text converted.
+                    field.SetValue(item, field.FieldType.IsEnum ? System.Enum.Parse(field.FieldType, cellText) : System.Convert.ChangeType(cellText, field.FieldType));
                 }
             }
 

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using LineWars.Model;
 using LineWars.UI;
 using LineWars.View;
+using SwiftSpriteAnimator;
+using UnityEngine;
 using Xunit;
 
 namespace LineWars.Tests
@@ -42,6 +44,28 @@ namespace LineWars.Tests
             Game.Current.PauseSimulation();
             Scene.Run("click PauseButton", "frames 3", "click Resume", "frames 3");
             Assert.False(Game.Current.Running);
+        }
+
+        [Fact]
+        public void AOneShotAnimationStopsOnItsLastFrameAndPlaysAgainFromItsStart()
+        {
+            var attack = ScriptableObject.CreateInstance<SpriteAnimation>();
+            attack.Loop = false;
+            attack.Rate = 1;
+            attack.Frames.AddRange(new[] {new Sprite(), new Sprite()});
+            var go = new GameObject("Body");
+            go.AddComponent<SpriteRenderer>();
+            var animator = go.AddComponent<SpriteAnimator>();
+
+            animator.PlayAnimation(attack);
+            animator.UpdateAnimation();
+            animator.UpdateAnimation();
+            Assert.Equal(1, animator.Frame);
+            Assert.False(animator.IsPlaying);
+
+            animator.PlayAnimation(attack);
+            Assert.Equal(0, animator.Frame);
+            Assert.True(animator.IsPlaying);
         }
     }
 }

@@ -14,7 +14,7 @@ namespace LineWars.Configs
         protected override void OnMapDownloaded(List<BotData> bots)
         {
             // Clears only the list; the name dictionary still holds old entries, so Find below
-            // reuses existing containers.
+            // reuses existing containers. The dictionary is rebuilt from the new list after.
             Values.Clear();
             foreach (var bot in bots)
             {
@@ -27,6 +27,8 @@ namespace LineWars.Configs
                 container.Data = bot;
                 Values.Add(container);
             }
+
+            FillDict();
         }
 
         [ContextMenu("Download")]

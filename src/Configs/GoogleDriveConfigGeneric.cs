@@ -50,6 +50,7 @@ namespace LineWars.Configs
                 return;
             }
 
+            _isBusy = true;
             _request = GoogleDriveFiles.Export(_fileID, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet");
             _request.Send();
             _request.OnDone += OnDownloaded;
@@ -57,6 +58,7 @@ namespace LineWars.Configs
 
         private void OnDownloaded(File file)
         {
+            _isBusy = false;
             if (!_request.IsError)
             {
                 // Random file name keeps concurrent configs from sharing a temp file; a collision
@@ -65,7 +67,7 @@ namespace LineWars.Configs
                 System.IO.File.WriteAllBytes(path, file.Content);
 
                 var fileInfo = new FileInfo(path);
-                var package = new ExcelPackage(fileInfo);
+                using var package = new ExcelPackage(fileInfo);
 
                 // The final argument true is passed through to the parser unchanged.
                 var result = XLSXParser.MapToClass<TMap>(package, _tabIndex, true);
@@ -75,12 +77,12 @@ namespace LineWars.Configs
                 
                 _isBusy = false;
                 Debug.Log(name + ": Sync success!");
-                _downloadCallback?.Invoke(true);
-                _downloadCallback = null;
                 
                 // Reload again and rebuild the name index so Find sees newly added names.
                 LoadValues();
                 FillDict();
+                _downloadCallback?.Invoke(true);
+                _downloadCallback = null;
                 System.IO.File.Delete(path);
             }
             else

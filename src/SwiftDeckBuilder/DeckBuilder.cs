@@ -204,7 +204,9 @@ namespace SwiftDeckBuilder
 					for (int i = 0; i < amount; i++)
 					{
 						// The animated copy is launched before the slot's count drops. When the
-						// last copy is taken, the deck slot is cleared and slot.Card becomes null.
+						// last copy is taken, here or by the player during the wait, the deck slot
+						// is cleared and slot.Card becomes null.
+						if (slot.Card == null) break;
 						MoveCardToCollection(slot.Card);
 						PickCardFromSlot(slot);
 						yield return new WaitForSeconds(.1f);

@@ -61,6 +61,10 @@ namespace SwiftSpriteAnimator
                     {
                         CurrentAnimationHash = _reverseAnimationsDict[value];
                     }
+                    else
+                    {
+                        CurrentAnimationHash = GetHash(value.Id);
+                    }
                 }
 
                 _currentAnimation = value;
@@ -204,6 +208,9 @@ namespace SwiftSpriteAnimator
 
         public void PlayAnimation(SpriteAnimation anim)
         {
+            // A finished one-shot animation played again starts over.
+            if (anim == _currentAnimation && anim != null && !anim.Loop && _frameIndex >= _frameCount - 1)
+                Frame = 0;
             CurrentAnimation = anim;
             IsPlaying = true;
         }
@@ -250,7 +257,8 @@ namespace SwiftSpriteAnimator
                         _onAnimationFinished.Invoke(this);
                     }
 
-                    // Only one end action runs, in this order: loop, fallback, disable, hide.
+                    // Only one end action runs, in this order: loop, fallback, disable, hide; with
+                    // none the animation stops on its last frame.
                     if (_currentAnimation.Loop)
                     {
                         Frame = 0;
@@ -270,8 +278,12 @@ namespace SwiftSpriteAnimator
                         _spriteRenderer.sprite = null;
                         IsPlaying              = false;
                     }
+                    else
+                    {
+                        IsPlaying = false;
+                    }
 
-                    // The counter does not advance on the finishing step.
+                    _overallFrame++;
                     return;
                 }
                 else

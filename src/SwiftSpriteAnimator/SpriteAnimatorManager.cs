@@ -60,6 +60,12 @@ namespace SwiftSpriteAnimator
 		
 		#region Unity methods
 
+		void Awake()
+		{
+			// Steps are counted from the time the manager starts, not from the game's start.
+			_stepTime = Time.time;
+		}
+
 		void Update()
 		{
 			// Time between each global update step.
