@@ -338,18 +338,18 @@ namespace LineWars.Controller
 
             // Counts lanes that neither side has captured; the battle can only end once fewer than
             // two such lanes remain.
-            var NoOccupiedLines = 0;
+            var freeLinesCount = 0;
             for (int i = 0; i < RightLines.Count; i++)
             {
                 var rightLine = RightLines[i];
                 var leftLine = LeftLines[i];
                 if (!rightLine.Occupied && !leftLine.Occupied)
                 {
-                    NoOccupiedLines++;
+                    freeLinesCount++;
                 }
             }
 
-            if (NoOccupiedLines < 2)
+            if (freeLinesCount < 2)
             {
                 var rightOccupiedCount = 0;
                 var leftOccupiedCount = 0;
@@ -443,14 +443,14 @@ namespace LineWars.Controller
                 {
                     var prev = units[i - 1];
                     var distance = GetBoundsDistance(current, prev, Length);
-                    var moveDistance = current.Speed.Value * (FrameRate) * 2;
+                    var moveDistance = current.Speed.Value * FrameRate * 2;
                     // A follower with room to spare catches up at double speed but is capped so
                     // its edge stops against the unit ahead.
                     if (distance >= moveDistance)
                     {
                         var maxDistance = prev.Position - prev.Extends - current.Extends;
-                        var limitedDistance = (int)System.Math.Min(current.Position + moveDistance, maxDistance);
-                        if ((int)(current.Position + moveDistance) == current.PreviousPosition)
+                        var limitedDistance = Math.Min(current.Position + moveDistance, maxDistance);
+                        if (current.Position + moveDistance == current.PreviousPosition)
                         {
                             current.CurrentSpeed = UnitSpeed.Zero;
                         }
@@ -475,8 +475,8 @@ namespace LineWars.Controller
                     {
                         speed = UnitSpeed.Slow;
                         if (Simulation.BattleController.IsBeingAttacked(current))
-                    {
-                        speed = UnitSpeed.Normal;
+                        {
+                            speed = UnitSpeed.Normal;
                         }
                     }
                     else
@@ -611,9 +611,9 @@ namespace LineWars.Controller
             return side == BattleSide.Left ? LeftLines[lineIndex] : RightLines[lineIndex];
         }
 
-        public bool IsOccupied(short inputLineIndex) 
+        public bool IsOccupied(short lineIndex)
         {
-            return RightLines[inputLineIndex].Occupied || LeftLines[inputLineIndex].Occupied;
+            return RightLines[lineIndex].Occupied || LeftLines[lineIndex].Occupied;
         }
     }
 }

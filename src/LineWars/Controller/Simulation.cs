@@ -194,9 +194,9 @@ namespace LineWars.Controller
 
                     return spawned;
                 case InputType.Spell:
-                    var spell = SpellController.CastSpell(SpellController.GetSpell(input.Id),
+                    var casted = SpellController.CastSpell(SpellController.GetSpell(input.Id),
                         LineController, input.Side, input.LineIndex);
-                    if (spell)
+                    if (casted)
                     {
                         OnInputExecuted?.Invoke(input);
                         foreach (var listener in _simulationListeners)
@@ -207,7 +207,7 @@ namespace LineWars.Controller
                         Record.Inputs.Add(input);
                     }
 
-                    return spell;
+                    return casted;
             }
 
             return false;

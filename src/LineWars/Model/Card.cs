@@ -5,7 +5,7 @@ namespace LineWars.Model {
   using LineWars.Utils;
 
   public class Card {
-    public readonly System.Collections.Generic.Stack<Unit> Units = new System.Collections.Generic.Stack<Unit>();
+    public readonly Stack<Unit> Units = new Stack<Unit>();
     public readonly string ID;
     public Spell Spell;
     public string UnitName;

@@ -11,10 +11,10 @@ namespace LineWars.Model {
 		/// <summary>
 		/// Both stats start with Value equal to Default, which is what UnitStat.Reset restores.
 		/// </summary>
-		public DamageStats(int damage, int animDelay, int realoadTime) {
+		public DamageStats(int damage, int animDelay, int reloadTime) {
 			Damage = new UnitStat(damage);
 			AnimationDelay = animDelay;
-			ReloadTime = new UnitStat(realoadTime);
+			ReloadTime = new UnitStat(reloadTime);
 		}
 
 		/// <summary>

@@ -51,7 +51,7 @@ namespace LineWars.Model
     /// </summary>
     public bool Equals(InputNode x)
     {
-      return (x.Frame == Frame) && (x.LineIndex == LineIndex) && (x.Id == Id) && (x.Type == Type) && (x.Side == Side) && (x.Side == Side);
+      return (x.Frame == Frame) && (x.LineIndex == LineIndex) && (x.Id == Id) && (x.Type == Type) && (x.Side == Side);
     }
 
     /// <summary>
@@ -90,7 +90,7 @@ namespace LineWars.Model
 
       // Return true if  x and y fields match.
       var node = (InputNode)obj;
-      return (node.Frame == Frame) && (node.LineIndex == LineIndex) && (node.Id == Id) && (node.Type == Type) && (node.Side == Side) && (node.Side == Side);
+      return (node.Frame == Frame) && (node.LineIndex == LineIndex) && (node.Id == Id) && (node.Type == Type) && (node.Side == Side);
     }
 
   }

@@ -21,10 +21,10 @@ namespace LineWars.Model {
     /// the input list.
     /// </summary>
     public SimulationRecord(string name, int capacity, int linesAmount, Deck leftDeck, Deck rightDeck,
-      BattleSide playerPlayerSide, int randomSeed) {
+      BattleSide playerSide, int randomSeed) {
      
       LinesAmount = linesAmount;
-      PlayerSide = playerPlayerSide;
+      PlayerSide = playerSide;
       Name = name;
       Inputs = new List<InputNode>(capacity);
       LeftDeck = new Deck(leftDeck);

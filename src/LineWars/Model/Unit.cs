@@ -28,9 +28,9 @@ namespace LineWars.Model {
     public event Action OnDeath;
     public event Action<Projectile> OnProjectileShot;
     
-    public void StartAttack(CombatPair unit)
+    public void StartAttack(CombatPair pair)
     {
-      OnAttackStarted?.Invoke(unit);
+      OnAttackStarted?.Invoke(pair);
     }
 
     public void EmitMana()

@@ -74,10 +74,10 @@ namespace LineWars.Controller.AI
             }
             else
             {
-                var anyUnit = GetAnyUnitExceptCounter(archetype);
-                if (anyUnit != null)
+                var weakUnit = GetWeakUnitCard(archetype);
+                if (weakUnit != null)
                 {
-                    input.Id = anyUnit.Hash;
+                    input.Id = weakUnit.Hash;
                 }
                 else
                 {
@@ -104,10 +104,10 @@ namespace LineWars.Controller.AI
             }
 
             var input = new InputNode(InputType.Unit, 0, lineIndex, _side);
-            var anyUnit = GetAnyUnitExceptCounter(archetype);
-            if (anyUnit != null)
+            var weakUnit = GetWeakUnitCard(archetype);
+            if (weakUnit != null)
             {
-                input.Id = anyUnit.Hash;
+                input.Id = weakUnit.Hash;
             }
             else
             {
@@ -156,10 +156,10 @@ namespace LineWars.Controller.AI
         }
         
         /// <summary>
-        /// Despite its name, this returns only cards whose archetype is weak against the enemy, so
-        /// the bot deliberately loses the matchup.
+        /// Returns a card whose archetype is weak against the enemy, so the bot deliberately loses
+        /// the matchup.
         /// </summary>
-        private Card GetAnyUnitExceptCounter(UnitArchetype enemyArchetype)
+        private Card GetWeakUnitCard(UnitArchetype enemyArchetype)
         {
             var deck = Simulation.DeckController.GetDeck(_side);
             foreach (var card in deck)
@@ -240,8 +240,8 @@ namespace LineWars.Controller.AI
             if (randomCard != null)
             {
                 var lineToSpawn = (short)Simulation.Random.GetRandomValue(0, Simulation.LineController.LeftLines.Count);
-                var inpt = new InputNode(InputType.Unit, randomCard.Hash, lineToSpawn, _side);
-                ExecuteInput(inpt);
+                var input = new InputNode(InputType.Unit, randomCard.Hash, lineToSpawn, _side);
+                ExecuteInput(input);
             }
         }
 
