@@ -61,18 +61,18 @@ namespace LineWars.Network
 
 		public static short Serialize(StreamBuffer outStream, object customobject)
 		{
-			var mySpawnEvent = (InputPacket) customobject;
+			var packet = (InputPacket) customobject;
 
 			lock (Mem)
 			{
 				byte[] bytes = Mem;
 				int index = 0;
 				// Field order must match Deserialize exactly, since the bytes carry no field tags.
-				Protocol.Serialize(mySpawnEvent.Type, bytes, ref index);
-				Protocol.Serialize(mySpawnEvent.Frame, bytes, ref index);
-				Protocol.Serialize(mySpawnEvent.LineIndex, bytes, ref index);
-				Protocol.Serialize(mySpawnEvent.Id, bytes, ref index);
-				Protocol.Serialize(mySpawnEvent.IsVisualOnly, bytes, ref index);
+				Protocol.Serialize(packet.Type, bytes, ref index);
+				Protocol.Serialize(packet.Frame, bytes, ref index);
+				Protocol.Serialize(packet.LineIndex, bytes, ref index);
+				Protocol.Serialize(packet.Id, bytes, ref index);
+				Protocol.Serialize(packet.IsVisualOnly, bytes, ref index);
 				outStream.Write(bytes, 0, Size);
 			}
 
@@ -81,21 +81,21 @@ namespace LineWars.Network
 
 		public static object Deserialize(StreamBuffer inStream, short length)
 		{
-			var mySpawnEvent = new InputPacket();
+			var packet = new InputPacket();
 
 			lock (Mem)
 			{
 				// Always reads Size bytes and ignores the length Photon passes in.
 				inStream.Read(Mem, 0, Size);
 				int index = 0;
-				Protocol.Deserialize(out mySpawnEvent.Type, Mem, ref index);
-				Protocol.Deserialize(out mySpawnEvent.Frame, Mem, ref index);
-				Protocol.Deserialize(out mySpawnEvent.LineIndex, Mem, ref index);
-				Protocol.Deserialize(out mySpawnEvent.Id, Mem, ref index);
-				Protocol.Deserialize(out mySpawnEvent.IsVisualOnly, Mem, ref index);
+				Protocol.Deserialize(out packet.Type, Mem, ref index);
+				Protocol.Deserialize(out packet.Frame, Mem, ref index);
+				Protocol.Deserialize(out packet.LineIndex, Mem, ref index);
+				Protocol.Deserialize(out packet.Id, Mem, ref index);
+				Protocol.Deserialize(out packet.IsVisualOnly, Mem, ref index);
 			}
 
-			return mySpawnEvent;
+			return packet;
 		}
 
 		public override bool Equals(object o)

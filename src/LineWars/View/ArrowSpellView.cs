@@ -27,7 +27,7 @@ namespace LineWars.View
 
         public override void StartSpellAnimation(Vector3 target, Spell spell, InputNode visualInput)
         {
-            var inputs = LineWars.View.Game.Current.Simulation.GetScheduledInputs(visualInput.Side, visualInput.Type);
+            var inputs = Game.Current.Simulation.GetScheduledInputs(visualInput.Side, visualInput.Type);
             foreach (var input in inputs)
             {
                 // Only inputs on the same line as the visual input are animated.
@@ -71,7 +71,7 @@ namespace LineWars.View
 
                 arrow.transform.rotation = targetRot;
 
-                t += UnityEngine.Time.deltaTime / Game.Current.InputDelay;
+                t += Time.deltaTime / Game.Current.InputDelay;
                 yield return null;
             }
 

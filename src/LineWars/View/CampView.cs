@@ -35,10 +35,10 @@ namespace LineWars.View
             gameObject.SetActive(false);
         }
 
-        public void ShowSuggestionIcon (UnitContainer u)
+        public void ShowSuggestionIcon (UnitContainer unit)
         {
             _suggestionRoot.SetActive(true);
-            _unitSuggestionIcon.sprite = UnitsConfig.GetArchetypeIcon(u.Archetype);
+            _unitSuggestionIcon.sprite = UnitsConfig.GetArchetypeIcon(unit.Archetype);
         }
 
         public void PlaySummonAnimation()
@@ -54,9 +54,9 @@ namespace LineWars.View
         /// <summary>
         /// Zero or a negative count shows an empty label rather than "0".
         /// </summary>
-        public void SetQueueAmount(int a)
+        public void SetQueueAmount(int amount)
         {
-            _amountText.text = a > 0 ? a.ToString() : string.Empty;
+            _amountText.text = amount > 0 ? amount.ToString() : string.Empty;
         }
     }
 }

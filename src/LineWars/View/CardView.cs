@@ -16,8 +16,8 @@ namespace LineWars.View
     /// </summary>
     public sealed class CardView : PooledObject<CardView>, IDragHandler, IPointerClickHandler, IPointerDownHandler
     {
-        public UnityEngine.Vector3 OriginalPosition;
-        [SerializeField] private UnityEngine.SpriteRenderer _unitImage;
+        public Vector3 OriginalPosition;
+        [SerializeField] private SpriteRenderer _unitImage;
         [SerializeField] private TextMeshProUGUI _damageText;
         [SerializeField] private TextMeshProUGUI _unitsAmountText;
         [SerializeField] private TextMeshProUGUI _foodCostText;
@@ -283,7 +283,7 @@ namespace LineWars.View
         {
         }
 
-        public void OnDrag(UnityEngine.EventSystems.PointerEventData data)
+        public void OnDrag(PointerEventData data)
         {
             if (_input.DraggedCard != this)
             {
@@ -320,14 +320,14 @@ namespace LineWars.View
             _spellIcon.fillAmount = 0f;
         }
 
-        public void OnPointerClick(UnityEngine.EventSystems.PointerEventData eventData)
+        public void OnPointerClick(PointerEventData eventData)
         {
             _input.ClickCard(this, eventData.pointerId);
         }
 
         private void ShowInfo()
         {
-            var window = Window.Show<UI.UnitInfoWindow>();
+            var window = Window.Show<UnitInfoWindow>();
             window.SetUp(Card.SourceUnit, Card.UnitsAvailable);
         }
 
@@ -401,7 +401,7 @@ namespace LineWars.View
             _transitionRoutine = null;
         }
 
-        public void OnPointerDown(UnityEngine.EventSystems.PointerEventData eventData)
+        public void OnPointerDown(PointerEventData eventData)
         {
             if (_clicked)
             {

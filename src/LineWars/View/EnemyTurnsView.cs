@@ -20,11 +20,11 @@ namespace LineWars.View
 
         [SerializeField] private float _spacing = 1f;
 
-        private readonly List<EnemyTurnCard> _activeCards = new List<EnemyTurnCard>(6);
+        private readonly List<EnemyTurnCard> _activeCards = new List<EnemyTurnCard>(POOL_SIZE);
 
         public void Init()
         {
-            _pool = new List<EnemyTurnCard>(6);
+            _pool = new List<EnemyTurnCard>(POOL_SIZE);
 
             for (var i = 0; i < POOL_SIZE; i++)
             {

@@ -230,11 +230,11 @@ namespace LineWars.View
 			return Input.GetMouseButtonUp(0);
 		}
 
-		public Vector3 GetPointer(int i)
+		public Vector3 GetPointer(int id)
 		{
-			if (Application.isMobilePlatform && i < Input.touchCount)
+			if (Application.isMobilePlatform && id < Input.touchCount)
 			{
-				return _cam.ScreenToWorldPoint(Input.GetTouch(i).position);
+				return _cam.ScreenToWorldPoint(Input.GetTouch(id).position);
 			}
 			
 			return _cam.ScreenToWorldPoint(Input.mousePosition);
@@ -327,7 +327,7 @@ namespace LineWars.View
 			foreach (var card in _cards)
 			{
 				// Cards with no units left stay as they are when input is turned back on.
-				if (active && card.Object.Card.Units.Count == 0)
+				if (active && card.Card.Units.Count == 0)
 					continue;
 
 				card.SetTransparent(!active, 0.65f);

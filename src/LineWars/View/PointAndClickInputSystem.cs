@@ -58,8 +58,8 @@ namespace LineWars.View
             if (GetPointerDown()) {
                 // GetTouch(0) is reachable only after GetPointerDown found at least one touch.
                 var pointerOverGui = Application.isMobilePlatform
-                    ? Utils.Helper.IsPointerOverGUI(Input.GetTouch(0).fingerId)
-                    : Utils.Helper.isPointerOverGUI;
+                    ? Helper.IsPointerOverGUI(Input.GetTouch(0).fingerId)
+                    : Helper.isPointerOverGUI;
                 if (!pointerOverGui) {
                     Deselect();
                 }
@@ -106,9 +106,9 @@ namespace LineWars.View
 
             // Cards with no units left cannot be selected.
             if (card.AvailableUnits > 0) {
-                foreach (var _card in _cards) {
-                    if (_card == card) continue;
-                    _card.Select(false);
+                foreach (var other in _cards) {
+                    if (other == card) continue;
+                    other.Select(false);
                 }
                 _selectedCard = card;
                 _selectedCard.Select(true);
@@ -129,9 +129,9 @@ namespace LineWars.View
                 return;
             }
             if (card.SpellIsReady) {
-                foreach (var _card in _cards) {
-                    if (_card == card) continue;
-                    _card.SelectSpell(false);
+                foreach (var other in _cards) {
+                    if (other == card) continue;
+                    other.SelectSpell(false);
                 }
                 _selectedSpell = card;
                 _selectedSpell.SelectSpell(true);

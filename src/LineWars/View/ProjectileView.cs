@@ -74,9 +74,9 @@ namespace LineWars.View
             // is handled.
             if (projectile != _projectile) return;
             // Uses the absolute distance so the division below works in either direction.
-            var targetUnitPosOnLine = projectile.TargetPosition - projectile.Start;
-            if (targetUnitPosOnLine < 0)
-                targetUnitPosOnLine = -targetUnitPosOnLine;
+            var flightDistance = projectile.TargetPosition - projectile.Start;
+            if (flightDistance < 0)
+                flightDistance = -flightDistance;
             if (projectile.Position >= projectile.TargetPosition) {
                 if (_hitEffect != null) {
                     _hitEffect.Play(_effectPoint.position, _unit.Flippable.Flipped);
@@ -88,9 +88,9 @@ namespace LineWars.View
                 _isProcessing = false;
                 return;
             }
-            else if (targetUnitPosOnLine > 0) {
+            else if (flightDistance > 0) {
                 // Example: start 10, target 50, position 30 gives 20 / 40 = 0.5.
-                var normalized = (float)(projectile.Position - projectile.Start) / targetUnitPosOnLine;
+                var normalized = (float)(projectile.Position - projectile.Start) / flightDistance;
                 normalized = Mathf.Clamp(normalized, 0, 1);
                 // Horizontal motion follows the target's current position, while height comes from
                 // the curve relative to the start.

@@ -387,9 +387,9 @@ namespace LineWars.View
 		{
 			// Maps model position onto the x-axis between the spawn points, e.g. position 500 on a
 			// 1000-long line lands midway.
-			var tpX = Helper.Remap(Unit.Position, 0, Game.Current.Simulation.Config.LineLength, _startPoint,
+			var targetX = Helper.Remap(Unit.Position, 0, Game.Current.Simulation.Config.LineLength, _startPoint,
 				_targetPoint);
-			return new Vector3(tpX, current.y, current.z);
+			return new Vector3(targetX, current.y, current.z);
 		}
 
 		private void ProcessMovement()
