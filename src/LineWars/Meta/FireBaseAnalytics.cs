@@ -50,7 +50,7 @@ namespace LineWars.Meta
                     _firebaseParams.Add(new Parameter(parameter.Key, (float) value));
             }
 
-            Firebase.Analytics.FirebaseAnalytics.LogEvent(name, _firebaseParams.ToArray());
+            FirebaseAnalytics.LogEvent(name, _firebaseParams.ToArray());
         }
     }
 }

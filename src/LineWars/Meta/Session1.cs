@@ -22,7 +22,7 @@ namespace LineWars.Meta
         {
             base.OnPrepare();
             Singleton<TutorialController>.Instance.Current.OnLoadingStarted();
-            var campaign = BaseConfig<Configs.CampaignConfig, Configs.CampaignContainer>
+            var campaign = BaseConfig<CampaignConfig, CampaignContainer>
                 .Find("Tutorial")
                 .CreateCampaign();
 

@@ -18,8 +18,8 @@ namespace LineWars.Meta
             Singleton<TutorialVisualController>.Instance.ShowDeckBuilderButton(true);
             Singleton<TutorialVisualController>.Instance.ShowFightButton(true);
 
-            Singleton<TutorialVisualController>.Instance.SetFightButtonIntractable(false);
-            Singleton<TutorialVisualController>.Instance.SetDeckBuilderIntractable(true);
+            Singleton<TutorialVisualController>.Instance.SetFightButtonInteractable(false);
+            Singleton<TutorialVisualController>.Instance.SetDeckBuilderInteractable(true);
             Game.ShowCastle();
             // The finger is stopped and this listener removed on the first opening of the deck
             // builder.
@@ -44,7 +44,7 @@ namespace LineWars.Meta
             yield return new ClickOnDeckBuilderStep(this);
             yield return new BuildDeckStep(this);
             // Waits until the player closes the deck builder.
-            yield return new WaifForActionStep(this, () => !Window.Get<DeckBuilderWindow>().IsShown);
+            yield return new WaitForActionStep(this, () => !Window.Get<DeckBuilderWindow>().IsShown);
             yield return new WaitForFightStep(this);
         }
 
@@ -60,10 +60,10 @@ namespace LineWars.Meta
     /// <summary>
     /// Completes when the given predicate does. The predicate must not be null.
     /// </summary>
-    public class WaifForActionStep : TutorialStep
+    public class WaitForActionStep : TutorialStep
     {
         private readonly System.Func<bool> _isCompleted;
-        public WaifForActionStep(TutorialSession session, System.Func<bool> isCompleted) : base(session) => _isCompleted = isCompleted;
+        public WaitForActionStep(TutorialSession session, System.Func<bool> isCompleted) : base(session) => _isCompleted = isCompleted;
 
         public override bool IsCompleted()
         {
@@ -83,8 +83,8 @@ namespace LineWars.Meta
         public override void OnStepStart()
         {
             TutorialMessage tutMsg = new TutorialMessage("tutor_6", 1, () => { _done = true; });
-            // Fixed screen point and radius picked out for this hint.
-            Singleton<TutorialVisualController>.Instance.ShowFocusCircle((Vector2)new Vector2(816, -431), 250);
+            // Fixed screen point and size picked out for this hint.
+            Singleton<TutorialVisualController>.Instance.ShowFocusCircle(new Vector2(816, -431), 250);
             Singleton<TutorialVisualController>.Instance.ShowMessage(tutMsg);
             ScriptableObjectJSON<LocalPlayerPrefsContainer, LocalPlayerPrefs>.Data.PlayerDeck = new Deck();
             // The pool is the level collection minus the current deck, which was just emptied, so
@@ -110,15 +110,15 @@ namespace LineWars.Meta
     {
         private bool _returned;
 
-       public  WaitForFightStep(TutorialSession session) : base(session) { }
+        public WaitForFightStep(TutorialSession session) : base(session) { }
 
         public override void OnStepStart()
         {
             GameObject fightButton = Singleton<TutorialVisualController>.Instance.FightButton;
             Singleton<TutorialVisualController>.Instance.ShowFightButton(true);
-            Singleton<TutorialVisualController>.Instance.SetFightButtonIntractable(true);
+            Singleton<TutorialVisualController>.Instance.SetFightButtonInteractable(true);
             Singleton<TutorialVisualController>.Instance.ShowDeckBuilderButton(true);
-            fightButton.gameObject.SetActive(true);
+            fightButton.SetActive(true);
         }
 
         public override bool IsCompleted()

@@ -120,10 +120,10 @@ namespace LineWars.Meta
             Game.ShowCastle();
             Window.Hide<CampaignMapWindow>();
             TutorialVisualController.Instance.PrepareCastle();
-            TutorialVisualController.Instance.SetFightButtonIntractable(true);
+            TutorialVisualController.Instance.SetFightButtonInteractable(true);
             // The deck builder is enabled only for levels whose collection is Free, matching
             // OnStart, where only those levels use the player's own deck.
-            TutorialVisualController.Instance.SetDeckBuilderIntractable(Level.CollectionType == LevelCollectionType.Free);
+            TutorialVisualController.Instance.SetDeckBuilderInteractable(Level.CollectionType == LevelCollectionType.Free);
             TutorialVisualController.Instance.HideBannerMessage();
             TutorialVisualController.Instance.StopMovingFinger(true);
         }

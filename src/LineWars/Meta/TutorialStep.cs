@@ -21,7 +21,7 @@ namespace LineWars.Meta
         /// </summary>
         public static void CastSpell(string id, BattleSide side, int line)
         {
-            Model.Card card = View.Game.Current.Simulation.DeckController.GetDeck(side).Find(c => c.UnitName == id);
+            Card card = View.Game.Current.Simulation.DeckController.GetDeck(side).Find(c => c.UnitName == id);
             card.Spell.CurrentManaPool = card.Spell.ManaCost;
 
             // The same spell input is both scheduled for the simulation and played visually at

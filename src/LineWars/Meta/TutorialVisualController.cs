@@ -69,9 +69,9 @@ namespace LineWars.Meta
             FightButton.SetActive(show);
         }
 
-        public void SetFightButtonIntractable(bool intractable)
+        public void SetFightButtonInteractable(bool interactable)
         {
-            FightButton.GetComponent<Button>().interactable = intractable;
+            FightButton.GetComponent<Button>().interactable = interactable;
         }
 
         public void ShowLoadingScreenTipImage(int index)
@@ -82,20 +82,20 @@ namespace LineWars.Meta
             }
         }
 
-        public void SetDeckBuilderIntractable(bool intractable)
+        public void SetDeckBuilderInteractable(bool interactable)
         {
-            DeckBuilderButton.GetComponent<Button>().interactable = intractable;
+            DeckBuilderButton.GetComponent<Button>().interactable = interactable;
             // Child index 1 of the button is assumed to exist and is shown or hidden together with
             // its interactable state.
-            DeckBuilderButton.transform.GetChild(1).gameObject.SetActive(intractable);
+            DeckBuilderButton.transform.GetChild(1).gameObject.SetActive(interactable);
         }
 
 
         /// <summary>
-        /// Despite its name, radius is used as the full width and height. An earlier hide is
-        /// cancelled so its delayed deactivate cannot switch off this new circle.
+        /// size is the full width and height. An earlier hide is cancelled so its delayed deactivate
+        /// cannot switch off this new circle.
         /// </summary>
-        public void ShowFocusCircle(Vector3 point, float radius = 350f)
+        public void ShowFocusCircle(Vector3 point, float size = 350f)
         {
             SwiftRoutine.Stop(_hidingCircleRoutine);
             // Snaps alpha to 0 before a one-second fade-in, so the circle always fades in from
@@ -103,7 +103,7 @@ namespace LineWars.Meta
             _focusCircleBG.CrossFadeAlpha(0, 0, true);
             _focusCircle.gameObject.SetActive(true);
             _focusCircle.anchoredPosition = point;
-            _focusCircle.sizeDelta = new Vector2(radius, radius);
+            _focusCircle.sizeDelta = new Vector2(size, size);
             _focusCircleBG.CrossFadeAlpha(1, 1, true);
         }
 
@@ -372,9 +372,9 @@ namespace LineWars.Meta
                 yield break;
             }
 
-            TutorialMessage action = _pendingMessages.Dequeue();
+            TutorialMessage message = _pendingMessages.Dequeue();
             SetRaycastersActive(false);
-            _messageBox.text = Localizator.Translate(action.Message);
+            _messageBox.text = Localizator.Translate(message.Message);
             _anim.SetBool("show", true);
             IsInAction = true;
             float t = 1f;
@@ -391,7 +391,7 @@ namespace LineWars.Meta
             yield return new WaitForSecondsRealtime(1f);
             // The callback runs after the hide delay, so a paused simulation resumes only once the
             // box has gone.
-            action.OnFinish();
+            message.OnFinish();
             if (_pendingMessages.Count > 0)
             {
                 // Chains into the next message without turning raycasters back on, so input stays
@@ -415,11 +415,11 @@ namespace LineWars.Meta
     {
         public readonly List<Vector3> Destinations = new List<Vector3>();
 
-        public TutorialFingerAction(params Vector3[] destintations)
+        public TutorialFingerAction(params Vector3[] destinations)
         {
-            foreach (var destintation in destintations)
+            foreach (var destination in destinations)
             {
-                Destinations.Add(destintation);
+                Destinations.Add(destination);
             }
         }
     }

@@ -5,7 +5,7 @@ namespace LineWars.UI
 {
     public class CampaignDefeatWindow : Window
     {
-        private System.Action _callback;
+        private Action _callback;
         
         public CampaignDefeatWindow SetCallback(Action callback)
         {

@@ -12,7 +12,7 @@ namespace LineWars.UI
     {
         [SerializeField] private LevelSlot[] _slots;
 
-        protected override System.Type GetWindowType() => typeof(CampaignMapWindow);
+        protected override Type GetWindowType() => typeof(CampaignMapWindow);
 
         /// <summary>
         /// Rebuilds the map on every show from the tutorial or main campaign, depending on whether
@@ -22,7 +22,7 @@ namespace LineWars.UI
         {
             base.OnShow();
 
-            var campaign = ScriptableObjectJSON<LocalPlayerPrefsContainer, LocalPlayerPrefs>.Data.TutorialCompleted ? BaseConfig<Configs.CampaignConfig,Configs.CampaignContainer>.Find("MainCampaign").CreateCampaign() : BaseConfig<Configs.CampaignConfig,Configs.CampaignContainer>.Find("Tutorial").CreateCampaign();
+            var campaign = ScriptableObjectJSON<LocalPlayerPrefsContainer, LocalPlayerPrefs>.Data.TutorialCompleted ? BaseConfig<CampaignConfig,CampaignContainer>.Find("MainCampaign").CreateCampaign() : BaseConfig<CampaignConfig,CampaignContainer>.Find("Tutorial").CreateCampaign();
             // Slots are filled by Order, not by the order levels appear in the config.
             campaign.AllLevels.Sort((l1,l2) => l1.Order.CompareTo(l2.Order));
             var levelsAmount = campaign.AllLevels.Count;

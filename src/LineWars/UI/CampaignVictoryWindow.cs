@@ -11,7 +11,7 @@ namespace LineWars.UI
     {
         private Action _onContinue;
         
-        protected override System.Type GetWindowType() => typeof(CampaignVictoryWindow);
+        protected override Type GetWindowType() => typeof(CampaignVictoryWindow);
 
         public void SetCallback(Action onContinue)
         {

@@ -95,9 +95,9 @@ namespace LineWars.UI
             }
 
             SetCardAmountVisuals(amount);
-            var deck = CardData as DeckSlot;
+            var slot = CardData as DeckSlot;
             // Writes the count back to the slot data so the deck reflects the visual stack.
-            deck.Amount = Amount;
+            slot.Amount = Amount;
 
             _amountText.text = amount.ToString();
         }
@@ -121,8 +121,8 @@ namespace LineWars.UI
             // backs, 10 copies draw as 7 cards.
             if (amount > _maxBackCardsAmount + 1) amount = _maxBackCardsAmount + 1;
             
-            var deck = CardData as DeckSlot;
-            var hasSpell = BaseConfig<UnitsConfig, UnitContainer>.Find(deck.UnitId).Spell != null;
+            var slot = CardData as DeckSlot;
+            var hasSpell = BaseConfig<UnitsConfig, UnitContainer>.Find(slot.UnitId).Spell != null;
             
             for (var i = 0; i < amount - 1; i++)
             {

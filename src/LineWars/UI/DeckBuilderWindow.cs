@@ -41,7 +41,7 @@ namespace LineWars.UI
 
         public int FoodLeft { get; private set; }
 
-        protected override System.Type GetWindowType()
+        protected override Type GetWindowType()
         {
             return typeof(DeckBuilderWindow);
         }
@@ -153,18 +153,18 @@ namespace LineWars.UI
                 if (TutorialController.Instance.Current.Config.Id == "Session2" ||
                     TutorialController.Instance.Current.Config.Id == "Session3")
                 {
-                    bool finger = false;
+                    bool cardFits = false;
 
                     foreach (DeckSlot card in _deckBuilder.Collection)
                     {
                         if (BaseConfig<UnitsConfig, UnitContainer>.Find(card.UnitId).FoodCost <= FoodLeft)
                         {
-                            finger = true;
+                            cardFits = true;
                             break;
                         }
                     }
 
-                    if (finger == true)
+                    if (cardFits == true)
                     {
                         TutorialVisualController.Instance.StopMovingFinger();
                     }

@@ -43,7 +43,7 @@ namespace LineWars.UI
         /// <summary>
         /// The choice is saved to prefs before the language is switched.
         /// </summary>
-        public void OnPointerClick(UnityEngine.EventSystems.PointerEventData eventData)
+        public void OnPointerClick(PointerEventData eventData)
         {
             ScriptableObjectJSON<LocalPlayerPrefsContainer, LocalPlayerPrefs>.Data.Language = _language;
             ScriptableObjectJSON<LocalPlayerPrefsContainer, LocalPlayerPrefs>.Instance.SaveToUnityPlayerPrefs();

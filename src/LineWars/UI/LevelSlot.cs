@@ -33,9 +33,9 @@ namespace LineWars.UI
             _levelNameText.text = Localizator.Translate(level.Name);
             SetState(level.State);
 
-            // c counts filled icons separately from i, because units not found in the config are
+            // filled counts filled icons separately from i, because units not found in the config are
             // skipped without leaving gaps.
-            var c = 0;
+            var filled = 0;
             foreach (var icon in _unitsIcons)
             {
                 icon.rectTransform.parent.gameObject.SetActive(false);
@@ -44,13 +44,13 @@ namespace LineWars.UI
             {
                 var unit = BaseConfig<UnitsConfig, UnitContainer>.Find(level.EnemyDeck.Slots[i].UnitId);
                 // Enemy units beyond the icon count are dropped.
-                if (unit == null || c >= _unitsIcons.Length)
+                if (unit == null || filled >= _unitsIcons.Length)
                 {
                     continue;
                 }
-                _unitsIcons[c].sprite = unit.MainIcon;
-                _unitsIcons[c].rectTransform.parent.gameObject.SetActive(true);
-                c++;
+                _unitsIcons[filled].sprite = unit.MainIcon;
+                _unitsIcons[filled].rectTransform.parent.gameObject.SetActive(true);
+                filled++;
             }
         }
 

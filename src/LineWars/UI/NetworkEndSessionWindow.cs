@@ -24,8 +24,8 @@ namespace LineWars.UI
 
         protected override void OnShow()
         {
-            var rec = Show<SaveRecordWindow>();
-            rec.MoveToContainer(_saveRecordWindowContainer);
+            var saveWindow = Show<SaveRecordWindow>();
+            saveWindow.MoveToContainer(_saveRecordWindowContainer);
         }
 
         /// <summary>

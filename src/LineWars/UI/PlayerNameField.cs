@@ -18,9 +18,9 @@ namespace LineWars.UI
             field.onValueChanged.AddListener(OnNameChanged);
         }
 
-        public void OnNameChanged(string n)
+        public void OnNameChanged(string playerName)
         {
-            ScriptableObjectJSON<LocalPlayerPrefsContainer, LocalPlayerPrefs>.Data.PlayerName = n;
+            ScriptableObjectJSON<LocalPlayerPrefsContainer, LocalPlayerPrefs>.Data.PlayerName = playerName;
             ScriptableObjectJSON<LocalPlayerPrefsContainer, LocalPlayerPrefs>.Instance.SaveToUnityPlayerPrefs();
         }
     }

@@ -46,7 +46,7 @@ namespace LineWars.UI
         /// <summary>
         /// Any slider value change that MoveSliderTo did not make counts as a user drag.
         /// </summary>
-        public void DragSlider(float s)
+        public void DragSlider(float value)
         {
             _isDraggingSlider = true;
         }

@@ -54,7 +54,7 @@ namespace LineWars.Utils
             _uploadingIcon.SetActive(true);
         }
 
-        void OnUploaded(UnityGoogleDrive.Data.File file)
+        void OnUploaded(File file)
         {
             _uploadingIcon.SetActive(false);
         }

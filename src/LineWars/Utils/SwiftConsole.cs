@@ -64,7 +64,7 @@ namespace LineWars.Utils
             Hide();
         }
 
-        void OnLog(string msg, string s, LogType type)
+        void OnLog(string msg, string stackTrace, LogType type)
         {
             // && binds before ||, so this is (error and LogErrors) or LogEverything.
             if (type == LogType.Error && LogErrors || LogEverything)
