@@ -65,11 +65,11 @@ public abstract class BaseConfig<TConfig, T> : ScriptableObject where TConfig : 
         Sort();
     }
 
-/// <summary>
-/// Appends to the list even when the name is already indexed; only the first entry with a name is
-/// reachable through Find.
-/// </summary>
-public static void Add(T value)
+    /// <summary>
+    /// Appends to the list even when the name is already indexed; only the first entry with a name
+    /// is reachable through Find.
+    /// </summary>
+    public static void Add(T value)
     {
         Instance._values.Add(value);
 
@@ -114,7 +114,7 @@ public static void Add(T value)
         return config;
     }
     
-public static IEnumerator<T> GetEnumerator()
+    public static IEnumerator<T> GetEnumerator()
     {
         var values = Instance._values;
         foreach (var value in values)

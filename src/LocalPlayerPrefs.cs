@@ -23,9 +23,9 @@ public class LocalPlayerPrefs : ScriptableObjectJSON<LocalPlayerPrefsContainer, 
         var campaignData = Data.Campaigns.Find(c => c.Id == id);
         if (campaignData == null)
         {
-            var campaigns = BaseConfig<CampaignConfig, CampaignContainer>.Find(id);
+            var campaignContainer = BaseConfig<CampaignConfig, CampaignContainer>.Find(id);
 
-            campaignData = campaigns.CreateData();
+            campaignData = campaignContainer.CreateData();
             Data.Campaigns.Add(campaignData);
             SaveToUnityPlayerPrefs();
         }
@@ -74,9 +74,9 @@ public class LocalPlayerPrefs : ScriptableObjectJSON<LocalPlayerPrefsContainer, 
 
         if (campaignData == null)
         {
-            var campaigns = BaseConfig<CampaignConfig, CampaignContainer>.Find(campaign.Name);
+            var campaignContainer = BaseConfig<CampaignConfig, CampaignContainer>.Find(campaign.Name);
 
-            campaignData = campaigns.CreateData();
+            campaignData = campaignContainer.CreateData();
             Data.Campaigns.Add(campaignData);
         }
 

@@ -17,7 +17,7 @@ public class NetworkBattleWindow : Window
     [SerializeField]
     private GameObject _badInternetPanel;
 
-    protected override System.Type GetWindowType()
+    protected override Type GetWindowType()
     {
         return typeof(NetworkBattleWindow);
     }

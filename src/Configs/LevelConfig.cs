@@ -32,19 +32,19 @@ namespace LineWars.Configs
                 
                 // Writes straight into the container's Level object, so fields not set below keep
                 // their previous values.
-                var levelData = container.Level;
-                levelData.LinesAmount = row.LinesAmount;
-                levelData.State = LevelStateParser[row.State];
-                levelData.EnemyDeck = new Deck(row.EnemyDeck);
-                levelData.BotName = row.BotName;
-                levelData.NextLevels = new List<string>(row.NextLevels);
-                levelData.Name = row.Name;
-                levelData.Id = row.Id;
-                levelData.PlayerDeckSize = row.PlayerDeckSize;
-                levelData.CardCollection = new Deck(row.CardCollection);
-                levelData.CollectionType = LevelCollectionTypeParser[row.CollectionType];
-                levelData.Order = row.Order;
-                levelData.FoodCapacity = row.FoodCapacity;
+                var level = container.Level;
+                level.LinesAmount = row.LinesAmount;
+                level.State = LevelStateParser[row.State];
+                level.EnemyDeck = new Deck(row.EnemyDeck);
+                level.BotName = row.BotName;
+                level.NextLevels = new List<string>(row.NextLevels);
+                level.Name = row.Name;
+                level.Id = row.Id;
+                level.PlayerDeckSize = row.PlayerDeckSize;
+                level.CardCollection = new Deck(row.CardCollection);
+                level.CollectionType = LevelCollectionTypeParser[row.CollectionType];
+                level.Order = row.Order;
+                level.FoodCapacity = row.FoodCapacity;
             }
         }
 

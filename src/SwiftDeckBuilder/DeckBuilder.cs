@@ -883,20 +883,20 @@ namespace SwiftDeckBuilder
             {
                 // Otherwise the first active empty slot is used, unless another card is already
                 // heading to it.
-                var emptySlot = _deckSlots.Find(_slot =>
+                var emptySlot = _deckSlots.Find(deckSlot =>
                 {
-                    if (!_slot.gameObject.activeSelf)
+                    if (!deckSlot.gameObject.activeSelf)
                     {
                         return false;
                     }
-                    foreach (var slotCard in _slot.MovingCardsQueue)
+                    foreach (var slotCard in deckSlot.MovingCardsQueue)
                     {
                         if (!slotCard.ValueEqual(card))
                         {
                             return false;
                         }
                     }
-                    return _slot.Card == null;
+                    return deckSlot.Card == null;
                 });
                 if (emptySlot != null)
                 {
@@ -1079,9 +1079,9 @@ namespace SwiftDeckBuilder
                 
 				_draggedCard = _collectionPool.Pick();
                 _draggedCard.IsInDeck = card.IsInDeck;
-                var data2 = _cardCopyHandler(card.CardData) as DeckSlot;
-				data2.Amount = 1;
-				_draggedCard.SetUp(data2);
+                var newData = _cardCopyHandler(card.CardData) as DeckSlot;
+				newData.Amount = 1;
+				_draggedCard.SetUp(newData);
 				_draggedCard.Slot = card.Slot;
 				_draggedCard.RectTransform.sizeDelta = card.RectTransform.sizeDelta;
 				_draggedCard.RectTransform.position = card.GetFacePosition(0);
