@@ -92,8 +92,8 @@ namespace LineWars.Meta
 
 
         /// <summary>
-        /// size is the full width and height. An earlier hide is cancelled so its delayed deactivate
-        /// cannot switch off this new circle.
+        /// The size is the full width and height. An earlier hide is cancelled so its delayed
+        /// deactivate cannot switch off this new circle.
         /// </summary>
         public void ShowFocusCircle(Vector3 point, float size = 350f)
         {

@@ -33,7 +33,7 @@ namespace LineWars.UI
             _levelNameText.text = Localizator.Translate(level.Name);
             SetState(level.State);
 
-            // filled counts filled icons separately from i, because units not found in the config are
+            // filled counts icons separately from i, because units not found in the config are
             // skipped without leaving gaps.
             var filled = 0;
             foreach (var icon in _unitsIcons)
