@@ -142,5 +142,33 @@ namespace LineWars.Tests
             Assert.Equal(3, b.Sim.LineController.GetUnits(0).Count);
             Assert.Equal(2, b.Sim.LineController.GetAllUnits(BattleSide.Left).Count);
         }
+
+        [Fact]
+        public void AnArcherShootingAsAnotherCombatFinishesStillLandsOneHitPerShot()
+        {
+            var b = new Battle();
+            b.Start();
+            var fighter = Battle.NewUnit("Soldier", UnitArchetype.Soldier);
+            var fallen = Battle.NewUnit("Soldier", UnitArchetype.Soldier);
+            var archer = Battle.NewUnit("Bowman", UnitArchetype.Soldier);
+            var target = Battle.NewUnit("Soldier", UnitArchetype.Soldier, hp: 1000);
+            archer.RangedDamage = new DamageStats(10, 3, 0);
+            archer.RangeDistance = 5000;
+            archer.ProjectileSpeed = 10000;
+            fighter.Alive = fallen.Alive = archer.Alive = target.Alive = true;
+            CombatPair archerPair = null;
+            var shots = 0;
+            archer.OnAttackStarted += p => { archerPair ??= p; if (p == archerPair) shots++; };
+            b.Sim.BattleController.StartCombat(fighter, fallen);
+            b.Sim.BattleController.StartCombat(archer, target);
+
+            // The fighter's combat finishes on the 11th update, as the archer shoots.
+            b.Sim.BattleController.Update();
+            fallen.CurrentHp = 0;
+            for (var i = 0; i < 20; i++) b.Sim.BattleController.Update();
+
+            Assert.Equal(9, shots);
+            Assert.Equal(shots * 10, target.MaxHp - target.CurrentHp);
+        }
     }
 }

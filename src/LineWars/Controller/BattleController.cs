@@ -59,7 +59,6 @@ namespace LineWars.Controller
                         {
                             pair.Attacker.IsAttacking = false;
                             shouldRemove = true;
-                            _combatPairPool.Return(pair);
                         }
                     }
 
@@ -72,7 +71,9 @@ namespace LineWars.Controller
             if (shouldRemove)
             {
                 // The predicate matches the condition that set shouldRemove, so pairs still
-                // counting down are kept; the removed ones are already back in the pool.
+                // counting down are kept. The removed ones go back to the pool only here, so a
+                // projectile shot during the loop never takes a pair that is still listed.
+                _activeCombatPairs.FindAll(p => !p.CanCombat && p.AfterCombatDelayTimer <= 0).ForEach(_combatPairPool.Return);
                 _activeCombatPairs.RemoveAll(p => !p.CanCombat && p.AfterCombatDelayTimer <= 0);
             }
         }
